@@ -1,0 +1,30 @@
+using System;
+
+namespace Quavilor.SecondScreen.Connection.Protocol
+{
+	/// <summary>
+	/// WiFiConnectionBody
+	/// </summary>
+	public sealed class WiFiConnectionBody : IRtspBody
+	{
+		public const string WiFiConnectionKey = "WiFi-Connection";
+
+		public WiFiConnectionState State { get; private set; }
+
+		public WiFiConnectionBody(WiFiConnectionState state)
+		{
+			State = state;
+		}
+
+		/// <summary>
+		/// The enum member name is the wire value, so the member names must stay as they are.
+		/// </summary>
+		public override string ToString()
+		{
+			string key = WiFiConnectionBody.WiFiConnectionKey;
+			string value = Enum.GetName(typeof(WiFiConnectionState), State);
+
+			return RtspFormat.GetBody(key, value);
+		}
+	}
+}

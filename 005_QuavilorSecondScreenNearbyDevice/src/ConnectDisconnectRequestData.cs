@@ -1,0 +1,53 @@
+using Quavilor.SecondScreen.Data;
+using Quavilor.SecondScreen.Diagnostics;
+using System.Runtime.Serialization;
+
+namespace Quavilor.SecondScreen.NearbyDevices.Ipc
+{
+    /// <summary>
+    /// Parses a JSON payload with DeviceId and DisplayType; DisplayType maps to the DisplayType
+    /// enum integers.
+    /// </summary>
+    [DataContract]
+    public class ConnectDisconnectRequestData : IpcRequestData
+    {
+        [DataMember]
+        public string DeviceId
+        {
+            get;
+            set;
+        }
+
+        [DataMember]
+        public int DisplayType
+        {
+            get;
+            set;
+        }
+
+        public ConnectDisconnectRequestData(string data)
+        {
+            ConnectDisconnectRequestData connectDisconnectRequestDatum = null;
+            // A deserialization failure is swallowed and leaves DeviceId null and DisplayType 0,
+            // unlike the connect request which keeps the raw string.
+            try
+            {
+                connectDisconnectRequestDatum = JsonDataSerializer.Deserialize<ConnectDisconnectRequestData>(data);
+            }
+            catch
+            {
+                Log.Write("Not json format");
+            }
+
+            if (connectDisconnectRequestDatum == null)
+            {
+                return;
+            }
+
+            // Only a masked form of the device identifier is logged.
+            Log.Write(string.Concat("DeviceId = ", Log.MaskString(connectDisconnectRequestDatum.DeviceId)));
+            this.DeviceId = connectDisconnectRequestDatum.DeviceId;
+            this.DisplayType = connectDisconnectRequestDatum.DisplayType;
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using Quavilor.SecondScreen.Data;
+using Quavilor.SecondScreen.Diagnostics;
+using System.Runtime.Serialization;
+
+namespace Quavilor.SecondScreen.NearbyDevices.Ipc
+{
+    /// <summary>
+    /// Accepts either a JSON object or a bare device identifier string.
+    /// </summary>
+    [DataContract]
+    public class ConnectRequestData : IpcRequestData
+    {
+        [DataMember]
+        public string DeviceId
+        {
+            get;
+            set;
+        }
+
+        [DataMember]
+        public int DisplayType
+        {
+            get;
+            set;
+        }
+
+        public ConnectRequestData(string data)
+        {
+            ConnectRequestData connectRequestDatum = null;
+            try
+            {
+                connectRequestDatum = JsonDataSerializer.Deserialize<ConnectRequestData>(data);
+            }
+            catch
+            {
+                // Non-JSON input is taken as the device identifier itself, with DisplayType left
+                // at 0.
+                Log.Write("Not json format");
+                this.DeviceId = data;
+            }
+
+            // Reached with a null result after the fallback, so the raw identifier set in the
+            // catch is kept.
+            if (connectRequestDatum == null)
+            {
+                return;
+            }
+
+            Log.Write(string.Concat("DeviceId = ", Log.MaskString(connectRequestDatum.DeviceId)));
+            this.DeviceId = connectRequestDatum.DeviceId;
+            this.DisplayType = connectRequestDatum.DisplayType;
+        }
+    }
+}

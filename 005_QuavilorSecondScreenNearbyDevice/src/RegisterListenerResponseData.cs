@@ -1,0 +1,21 @@
+using Quavilor.SecondScreen.Data;
+using System.Runtime.Serialization;
+
+namespace Quavilor.SecondScreen.NearbyDevices.Ipc
+{
+    /// <summary>
+    /// Serializes only the inherited StatusCode and Reason.
+    /// </summary>
+    [DataContract]
+    public class RegisterListenerResponseData : IpcResponseData
+    {
+        public RegisterListenerResponseData(StatusCode statusCode, Reason reason) : base(statusCode, reason)
+        {
+        }
+
+        public override string ToJson()
+        {
+            return JsonDataSerializer.Serialize(this);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+using System.Windows;
+
+namespace Quavilor.GaldaRio.WPF.Controls
+{
+    /// <summary>
+    /// Used when an item needs to be added to a page.
+    /// </summary>
+    public class AddButton : ButtonBase
+    {
+    }
+}

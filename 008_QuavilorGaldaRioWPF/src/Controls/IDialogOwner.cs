@@ -1,0 +1,8 @@
+namespace Quavilor.GaldaRio.WPF.Controls
+{
+    public interface IDialogOwner
+    {
+        void ShowDialogDimEffect();
+        void HideDialogDimEffect();
+    }
+}

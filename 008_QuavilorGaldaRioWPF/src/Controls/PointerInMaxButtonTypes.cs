@@ -1,0 +1,14 @@
+namespace Quavilor.GaldaRio.WPF.Controls
+{
+    /// <summary>
+    /// None is 0, the value when nothing is set.
+    /// </summary>
+    internal enum PointerInMaxButtonTypes
+    {
+        None,
+        MouseOver,
+        MouseDown,
+        MouseUp,
+        MouseLeave
+    }
+}

@@ -1,0 +1,4 @@
+namespace Quavilor.GaldaRio.WPF.EventHandlers
+{
+    internal delegate void TabletModeChangedEventHandler(object sender, TabletModeChangedEventArgs e);
+}

@@ -1,0 +1,7 @@
+namespace Quavilor.GaldaRio.WPF.Interfaces
+{
+    internal interface ICommandBarButtonIndexer
+    {
+        int GetIndex(ICommandBarButtonBase commandBarButton);
+    }
+}
