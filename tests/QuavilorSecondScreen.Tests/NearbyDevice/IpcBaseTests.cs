@@ -11,7 +11,7 @@ namespace Quavilor.SecondScreen.Tests.NearbyDevice
         {
             ValueSet valueSet = new IpcBase(IpcType.IPC_TYPE_DEVICE_STATE, "{\"DeviceId\":\"id\"}").ToValueSet();
 
-            Assert.Equal((int)IpcAppId.APPID_SECOND_SCREEN, valueSet[IpcKey.APP_ID]);
+            Assert.Equal(34, valueSet[IpcKey.APP_ID]);
             Assert.Equal(130, valueSet[IpcKey.IPC_TYPE]);
             Assert.Equal("{\"DeviceId\":\"id\"}", valueSet[IpcKey.IPC_DATA]);
 
@@ -19,6 +19,25 @@ namespace Quavilor.SecondScreen.Tests.NearbyDevice
             Assert.Equal(IpcAppId.APPID_SECOND_SCREEN, received.AppId);
             Assert.Equal(IpcType.IPC_TYPE_DEVICE_STATE, received.Type);
             Assert.Equal("{\"DeviceId\":\"id\"}", received.Data);
+        }
+
+        [Fact]
+        public void MissingKeysLeaveTheDefaults()
+        {
+            var empty = new IpcBase(new ValueSet());
+            Assert.Equal(IpcAppId.APPID_SECOND_SCREEN, empty.AppId);
+            Assert.Equal(IpcType.IPC_TYPE_UNKNOWN, empty.Type);
+            Assert.Null(empty.Data);
+
+            // Fields read before the missing key keep what they read.
+            var noData = new IpcBase(new ValueSet { { "APP_ID", 1 }, { "IPC_TYPE", 140 } });
+            Assert.Equal(IpcAppId.APPID_MC, noData.AppId);
+            Assert.Equal(IpcType.IPC_TYPE_ALL_DEVICE_STATE, noData.Type);
+            Assert.Null(noData.Data);
+
+            var dataNotText = new IpcBase(new ValueSet { { "APP_ID", 34 }, { "IPC_TYPE", 170 }, { "IPC_DATA", 5 } });
+            Assert.Equal(IpcType.IPC_TYPE_GET_APP_VERSION, dataNotText.Type);
+            Assert.Null(dataNotText.Data);
         }
     }
 }
