@@ -5,7 +5,6 @@ using Quavilor.SecondScreen.Diagnostics;
 using Quavilor.SecondScreen.Data;
 using Quavilor.SecondScreen.Settings;
 using Windows.Storage;
-using Windows.UI.Popups;
 using System.Runtime.Serialization.Json;
 
 namespace Quavilor.SecondScreen.Settings
