@@ -57,9 +57,8 @@ namespace Quavilor.SecondScreen.Connection.Protocol
 		{
 			Method = method;
 			BodyData = body.ToString();
-			// Content length counts UTF-16 chars of the body text, not UTF-8 bytes, so it differs
-			// from the byte count once the body has non-ASCII text.
-			ContentLength = BodyData.Length;
+			// Content length counts the UTF-8 bytes that the body text is sent as.
+			ContentLength = Encoding.UTF8.GetByteCount(BodyData);
 			Body = body;
 		}
 
