@@ -247,7 +247,7 @@ namespace Quavilor.SecondScreen.AppService
 
 		public bool IsAppServiceConnected()
 		{
-			return true;
+			return this.AppServiceStatus == AppServiceConnectionStatus.Success;
 		}
 
 		/// <summary>
