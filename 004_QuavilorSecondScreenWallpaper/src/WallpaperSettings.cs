@@ -32,7 +32,7 @@ namespace Quavilor.SecondScreen.Wallpaper {
     const String ColorsRegPath = @"Control Panel\Colors";
     const string WallpaperFileNamePrefix = "Transcoded";
     const string WallpaperRegistryNamePrefix = "TranscodedImageCache_";
-    readonly string WallpaperFolderPath = UserFolder.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Microsoft\Windows\Themes\";
+    readonly string WallpaperFolderPath = Path.Combine(UserFolder.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Microsoft", "Windows", "Themes");
 
     ManagementEventWatcher? registryWatcher;
     FileSystemWatcher? fileWatcher;
