@@ -1,5 +1,4 @@
 using Quavilor.SecondScreen.MCF.Message;
-using Windows.Data.Json;
 
 namespace Quavilor.SecondScreen.MCF
 {

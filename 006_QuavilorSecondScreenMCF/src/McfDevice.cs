@@ -1,6 +1,5 @@
 using McfSdkLib.Models;
 using Quavilor.SecondScreen.MCF.Message;
-using Windows.Data.Json;
 
 namespace Quavilor.SecondScreen.MCF
 {
@@ -25,7 +24,7 @@ namespace Quavilor.SecondScreen.MCF
             DeviceId = device.DeviceId;
             DisplayName = device.DisplayName;
             ModelName = device.ModelName;
-            DeviceType = device.DeviceType;
+            DeviceType = (McfDeviceType)device.DeviceType;
         }
     }
 }

@@ -1,9 +1,7 @@
 using McfSdkLib;
-using McfSdkLib.Models.Discovery;
 using McfSdkLib.Models.Enums;
 using McfSdkLib.Models.Connection;
 using Quavilor.SecondScreen.MCF.Message;
-using Quavilor.SecondScreen.MCF.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,12 +11,8 @@ using Windows.ApplicationModel;
 using Windows.System.Threading;
 using Log = Quavilor.SecondScreen.Diagnostics.Log;
 using McfSdkLib.Models;
-using Windows.UI.Core;
 using Quavilor.SecondScreen.Diagnostics;
-using McfSdkLibFramework;
-using DeviceModel = Quavilor.SecondScreen.MCF.Model.DeviceModel;
 using McfSdkLib.Interface;
-using McfSdkLib.Models.Policy;
 using McfSdkLib.Models.DataTransfer;
 
 namespace Quavilor.SecondScreen.MCF
@@ -83,6 +77,7 @@ namespace Quavilor.SecondScreen.MCF
             sdk = new McfSdk();
             sdk.CoreErrorOccurred += Sdk_CoreErrorOccurred;
             sdk.CoreStatusChanged += Sdk_CoreStatusChanged;
+            sdk.BluetoothConnectivityStatusChanged += Sdk_BluetoothConnectivityStatusChanged;
             discoveryManager = sdk.DiscoveryManager;
             sessionManager = sdk.SessionManager;
             simpleMessageManager = sdk.SimpleMessageManager;
@@ -744,14 +739,5 @@ namespace Quavilor.SecondScreen.MCF
         {
             return new ExtraDataUsb(MyDevice.DeviceId, deviceId, deviceName, (int)MyDevice.DeviceType, type, isUsbEnabled);
         }
-    }
-    /// <summary>
-    /// Unknown is the default value set at the start of each send.
-    /// </summary>
-    public enum McfFailureReason
-    {
-        Unknown,
-        InitializeFailed,
-        BluetoothConnectionFailed
     }
 }
