@@ -310,19 +310,25 @@ namespace Quavilor.SecondScreen.Wallpaper {
         Log.Write("Exception : " + e.Message);
       }
     }
+    readonly object fileWatcherLock = new object();
+    /// <summary>
+    /// Watcher events may come on several threads at once; they are handled one at a time.
+    /// </summary>
     void FileWatcher_Changed(object sender, FileSystemEventArgs e) {
-      try {
-        Log.Write("e.Name = " + e.Name);
-        // Double-checks the name because Changed and Deleted share this handler.
-        if (!e.Name.Contains(WallpaperFileNamePrefix)) {
-          return;
-        }
+      lock (fileWatcherLock) {
+        try {
+          Log.Write("e.Name = " + e.Name);
+          // Double-checks the name because Changed and Deleted share this handler.
+          if (!e.Name.Contains(WallpaperFileNamePrefix)) {
+            return;
+          }
 
-        // File changes refresh only the file list, not the registry-backed settings.
-        UpdateWallpaperFiles();
-        OnWallpaperSettingsChanged();
-      } catch (Exception ex) {
-        Log.Write("Exception : " + ex.Message);
+          // File changes refresh only the file list, not the registry-backed settings.
+          UpdateWallpaperFiles();
+          OnWallpaperSettingsChanged();
+        } catch (Exception ex) {
+          Log.Write("Exception : " + ex.Message);
+        }
       }
     }
     private void StoptWallpaperFileWatcher() {
