@@ -138,14 +138,14 @@ namespace Quavilor.GaldaRio.WPF.Controls
         }
 
         /// <summary>
-        /// Only Narrow gets the narrow margin. Every other range, including values added later,
+        /// Only Small gets the narrow margin. Every other range, including values added later,
         /// falls back to the wide one.
         /// </summary>
         private void UpdateIconMargin(WindowBreakpointRangeType windowBreakpointRange)
         {
             IconMargin = windowBreakpointRange switch
             {
-                WindowBreakpointRangeType.Narrow => _narrowIconMargin,
+                WindowBreakpointRangeType.Small => _narrowIconMargin,
                 _ => _wideIconMargin,
             };
         }

@@ -16,7 +16,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
 {
     /// <summary>
     /// A bar button that can measure its own width for each status, shows its label only in the
-    /// Support status, and follows the app's high-contrast setting.
+    /// IconLabel status, and follows the app's high-contrast setting.
     /// </summary>
     public class CommandBarButton : ButtonBase, ICommandBarButtonBase, IWeakEventListener<AppThemeUpdatedEventArgs>
     {
@@ -131,7 +131,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
             // Initialize ActualWidth by Icon and Label
             _commandBarButtonActualWidthByStatusProvider.UpdateActualWidthByStatus(Icon, Label);
 
-            // Initialize IsLabelVisible by CommandBarButtonStatusTypes(default: Support)
+            // Initialize IsLabelVisible by CommandBarButtonStatusTypes(default: IconLabel)
             UpdateIsLabelVisible(_curnCommandBarButtonStatus, Label);
         }
 
@@ -141,7 +141,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
         /// </summary>
         private void UpdateIsLabelVisible(CommandBarButtonStatusTypes commandBarButtonStatus, string label)
         {
-            if (commandBarButtonStatus == CommandBarButtonStatusTypes.Support &&
+            if (commandBarButtonStatus == CommandBarButtonStatusTypes.IconLabel &&
                 !string.IsNullOrEmpty(label))
             {
                 IsLabelVisible = true;

@@ -226,9 +226,9 @@ namespace Quavilor.GaldaRio.WPF.Controls
         /// <param name="label">Label content</param>
         private void UpdateIsLabelVisible(CommandBarButtonStatusTypes commandBarButtonStatus, string label)
         {
-            // The label shows only when the status is WithoutIconAndLabel and there is text;
+            // The label shows only when the status is IconLabel and there is text;
             // otherwise the tooltip stays enabled to stand in for the hidden label.
-            if ((commandBarButtonStatus == CommandBarButtonStatusTypes.WithoutIconAndLabel) && !string.IsNullOrEmpty(label))
+            if ((commandBarButtonStatus == CommandBarButtonStatusTypes.IconLabel) && !string.IsNullOrEmpty(label))
             {
                 IsLabelVisible = true;
                 // The tooltip is turned off while the label is visible, so the same text is not

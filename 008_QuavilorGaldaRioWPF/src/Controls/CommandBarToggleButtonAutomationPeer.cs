@@ -1,4 +1,3 @@
-using Quavilor.GaldaRio.WPF.Controls.Primitives;
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls.Primitives;

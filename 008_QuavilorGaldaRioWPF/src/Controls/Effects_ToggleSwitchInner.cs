@@ -20,7 +20,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
     /// Do not remove the Internal Access Modifier because the class is referenced by Quavilor.GaldaRio.WPF.ContactLog.Controls.
     /// This class is managed by ToggleSwitch.
     /// </summary>
-    internal class ToggleSwitchInner : Slider, IWeakEventListener<AppThemeUpdatedEventArgs>
+    internal class ToggleSwitchInner : System.Windows.Controls.Slider, IWeakEventListener<AppThemeUpdatedEventArgs>
     {
         /// <summary>
         /// The value range 0 to 4 is the thumb travel; Level rounds Value into 0..4, and the
@@ -632,7 +632,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
         private string _name;
         private string _helpText;
 
-        public ToggleSwitchAutomationPeer(Slider owner, string name, string helpText) : base(owner)
+        public ToggleSwitchAutomationPeer(System.Windows.Controls.Slider owner, string name, string helpText) : base(owner)
         {
             _toggleSwitchInner = owner as ToggleSwitchInner;
             _name = name;

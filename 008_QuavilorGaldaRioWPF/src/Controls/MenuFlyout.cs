@@ -16,7 +16,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
     /// clicks a control such as a MenuFlyoutButton.
     /// </summary>
     /// <remarks>This class is equivalent to fluent's MenuFlyout</remarks>
-    public class MenuFlyout : ContextMenu, IWeakEventListener<AppThemeUpdatedEventArgs>
+    public class MenuFlyout : System.Windows.Controls.ContextMenu, IWeakEventListener<AppThemeUpdatedEventArgs>
     {
         #region Private fields
 
@@ -81,7 +81,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
             // Runs when IsOpen turns false, before the base class handles the change. The system
             // menu popup animation is overridden here, so the closing popup uses Fade or None to
             // match the current animation setting.
-            if (e.Property == ContextMenu.IsOpenProperty && !this.IsOpen)
+            if (e.Property == System.Windows.Controls.ContextMenu.IsOpenProperty && !this.IsOpen)
             {
                 // Changes the application-wide MenuPopupAnimationKey resource. It is restored in
                 // Opened and Closed, so the change only lasts for one open or close of this

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Quavilor.GaldaRio.WPF.AttachedProperties;
+using Quavilor.GaldaRio.WPF.Controls.Enums;
 using Quavilor.GaldaRio.WPF.Controls.ScrollViewerPrimitives;
 using Quavilor.GaldaRio.WPF.EventHandlers;
 using Quavilor.GaldaRio.WPF.Interfaces;
@@ -281,7 +282,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
             // The range is computed from the window's ActualWidth at call time, not from the event
             // arguments.
-            if (WindowUtil.GetWindowBreakpointRangeType(win.ActualWidth) == WindowBreakpointRangeType.Narrow)
+            if (WindowUtil.GetWindowBreakpointRangeType(win.ActualWidth) == WindowBreakpointRangeType.Small)
             {
                 _verticalScrollBar.Width = _scrollBarNormalSize;
                 _horizontalScrollBar.Height = _scrollBarNormalSize;

@@ -15,9 +15,9 @@ namespace Quavilor.GaldaRio.WPF.Controls {
 
         private void UpdateWidth(WindowBreakpointRangeType windowBreakpointRange) {
             if (ResizeDirection == GridResizeDirection.Columns) {
-                // Only column splitters resize: 12 in the Lg range, 24 in every other range; row
+                // Only column splitters resize: 12 in the Large range, 24 in every other range; row
                 // splitters keep their width.
-                Width = windowBreakpointRange == WindowBreakpointRangeType.Lg ? 12 : 24;
+                Width = windowBreakpointRange == WindowBreakpointRangeType.Large ? 12 : 24;
             }
         }
 

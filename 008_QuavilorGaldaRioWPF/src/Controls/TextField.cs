@@ -310,10 +310,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
             // while the icon margin always adapts.
             if (Type == TextFieldType.SingleList)
             {
-                TextFieldMargin = windowBreakpointRange == WindowBreakpointRangeType.Narrow ? _narrowTextFieldMargin : _wideTextFieldMargin;
+                TextFieldMargin = windowBreakpointRange == WindowBreakpointRangeType.Small ? _narrowTextFieldMargin : _wideTextFieldMargin;
             }
 
-            IconRightMargin = windowBreakpointRange == WindowBreakpointRangeType.Narrow ? _narrowIconRightMargin : _wideIconRightMargin;
+            IconRightMargin = windowBreakpointRange == WindowBreakpointRangeType.Small ? _narrowIconRightMargin : _wideIconRightMargin;
         }
 
         private Storyboard CreateShowErrorMessageStoryboard(bool isAnimationEnabled)

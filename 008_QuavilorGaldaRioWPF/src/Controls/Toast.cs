@@ -92,7 +92,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
                 return false;
             }
 
-            Window window = Window.GetWindow(PlacementTarget);
+            System.Windows.Window window = Window.GetWindow(PlacementTarget);
             if (window == null)
             {
                 throw new Exception("Window is null.");
@@ -110,7 +110,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
             // MaxWidth is set from the window's declared Width here, but later updates use the
             // actual new size from SizeChanged.
-            UpdateMaxWidth(window.Width.GetWindowBreakpointRangeType());
+            UpdateMaxWidth(WindowUtil.GetWindowBreakpointRangeType(window.Width));
 
             AddToastIntoPlacementPanel(panel);
             return true;
@@ -133,7 +133,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
             }
             else // 배치 타겟이 토스트 배치 타겟이 아닌 경우 창의 루트 패널을 가져옵니다.
             {
-                Window window = Window.GetWindow(PlacementTarget);
+                System.Windows.Window window = Window.GetWindow(PlacementTarget);
                 if (window == null)
                 {
                     throw new Exception("Window is null.");
@@ -281,7 +281,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private void ToastStoryboard_Completed(object sender, EventArgs e)
         {
-            Window window = Window.GetWindow(PlacementTarget);
+            System.Windows.Window window = Window.GetWindow(PlacementTarget);
             // The panel is looked up again rather than cached, so an IToastPlacementPanel that now
             // returns null makes this handler throw instead of reaching the null checks below.
             Panel toastPlacementPanel = GetToastPlacementPanel(PlacementTarget);
@@ -306,7 +306,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            UpdateMaxWidth(e.NewSize.Width.GetWindowBreakpointRangeType());
+            UpdateMaxWidth(WindowUtil.GetWindowBreakpointRangeType(e.NewSize.Width));
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Quavilor.GaldaRio.WPF.Util
      * This class handles CommandBarButton's status based on the maximum width and number of the CommandBarButtons.  
      * If total width of the CommandBarButtons' status is IconLabel is less then maximum width, than the CommandBarButtons' status would be IconLabel. 
      * The default status is IconLabel. 
-     * If total width of the CommandBarButtons' status is IconLabel is greater then maximum width, the CommandBarButtons' status would be Collapsed. 
+     * If total width of the CommandBarButtons' status is IconLabel is greater then maximum width, the CommandBarButtons' status would be Icon. 
     */
     internal class CommandBarButtonStatusHandler : IWeakEventListener<TextScaleFactorChangedEventArgs>
     {
@@ -167,10 +167,10 @@ namespace Quavilor.GaldaRio.WPF.Util
                 }
             }
             // The fit test is inclusive. With maxWidth 300 and widths 120 + 100 + 80 = 300, the
-            // status stays IconLabel. Needing any more width switches every button to Collapsed.
+            // status stays IconLabel. Needing any more width switches every button to Icon.
             CurnCommandBarButtonStatus = _maxWidth >= totalWidth
                 ? CommandBarButtonStatusTypes.IconLabel
-                : CommandBarButtonStatusTypes.Collapsed;
+                : CommandBarButtonStatusTypes.Icon;
 
             // Every tracked button gets the status, hidden and overflowed ones too, so they
             // already match when they reappear on the bar.
