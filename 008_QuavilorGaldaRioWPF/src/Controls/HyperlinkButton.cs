@@ -11,7 +11,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
     public class HyperlinkButton : ButtonBase
     {
         public static readonly DependencyProperty IsTextScaleFactorEnabledProperty =
-            DependencyProperty.Register(nameof(IsTextScaleFactorEnabledProperty), typeof(bool), typeof(HyperlinkButton), new PropertyMetadata(true));
+            DependencyProperty.Register(nameof(IsTextScaleFactorEnabled), typeof(bool), typeof(HyperlinkButton), new PropertyMetadata(true));
 
         public static readonly DependencyProperty NavigateUriProperty =
             DependencyProperty.Register(nameof(NavigateUri), typeof(Uri), typeof(HyperlinkButton), new PropertyMetadata(null));
