@@ -219,7 +219,7 @@ namespace Quavilor.SecondScreen.AppService
             {
                 using (var cts = new System.Threading.CancellationTokenSource(2000))
                 {
-                    response = await appServiceConnection.SendMessageAsync(requestMessage);
+                    response = await appServiceConnection.SendMessageAsync(requestMessage).AsTask(cts.Token);
                 }
             }
             else

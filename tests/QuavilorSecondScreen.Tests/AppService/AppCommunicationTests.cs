@@ -94,6 +94,21 @@ namespace Quavilor.SecondScreen.Tests.AppService
         }
 
         [Fact]
+        public async Task CallNotAnsweredWithinTwoSecondsReturnsDefaultAndRaisesCommunicationFailed()
+        {
+            AppCommunication client = await ConnectAsync();
+            bool failed = false;
+            client.CommunicationFailed += (sender, args) => failed = true;
+
+            Task<bool> call = client.RunMethodAsync<bool>(true, nameof(Desktop.IsAnsweredLate));
+
+            Assert.Same(call, await Task.WhenAny(call, Task.Delay(4000)));
+            Assert.True(await call);
+            Assert.True(failed);
+            desktop.Gate.Set();
+        }
+
+        [Fact]
         public async Task MethodNobodyHasReturnsDefault()
         {
             AppCommunication client = await ConnectAsync();
@@ -155,6 +170,12 @@ namespace Quavilor.SecondScreen.Tests.AppService
             public bool IsDesktopAppInstalled(string displayName)
             {
                 return displayName == "GaldaRio";
+            }
+
+            public bool IsAnsweredLate()
+            {
+                Gate.Wait(5000);
+                return false;
             }
 
             public void StartSecondScreen(string id, string name, int deviceType, bool isExclusiveRun)
