@@ -176,6 +176,7 @@ namespace Quavilor.SecondScreen.MCF
 
                 if (sdk.Info != null)
                 {
+                    Version = sdk.Info.Version;
                     Log.Write($"Version = {sdk.Info.Version}, Status = {sdk.Info.Status}");
                 }
             }

@@ -39,6 +39,7 @@ namespace Quavilor.SecondScreen.Tests.MCF
         public async Task DiscoveryFindsUpdatesReplaysAndLosesTheTablet()
         {
             await manager.Initialize();
+            Assert.Equal(typeof(McfSdk).Assembly.GetName().Version.ToString(), manager.Version);
             manager.StartDiscovery();
 
             McfDevice found = await WhenRaised<McfDevice>(h => manager.DeviceFound += h, h => manager.DeviceFound -= h,
