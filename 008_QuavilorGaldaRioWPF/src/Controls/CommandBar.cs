@@ -236,11 +236,6 @@ namespace Quavilor.GaldaRio.WPF.Controls
             if (_commandBarMoreOptionsButton != null)
                 _commandBarMoreOptionsButton.Click += CommandBarMoreOptionsButton_Click;
 
-            // The property callback already subscribes to any collection that is assigned. This
-            // adds a second subscription to the current one, which UninitializeCommandBar removes.
-            if (CommandBarButtons != null)
-                CommandBarButtons.CollectionChanged += CommandBarButtons_CollectionChanged;
-
             if (_commandBarButtonStatusHandler != null)
                 _commandBarButtonStatusHandler.CommandBarButtonStatusChanged += CommandBarButtonStatusHandler_CommandBarButtonStatusChanged;
 
@@ -255,9 +250,6 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
             if (_commandBarMoreOptionsButton != null)
                 _commandBarMoreOptionsButton.Click -= CommandBarMoreOptionsButton_Click;
-
-            if (CommandBarButtons != null)
-                CommandBarButtons.CollectionChanged -= CommandBarButtons_CollectionChanged;
 
             if (_commandBarButtonStatusHandler != null)
                 _commandBarButtonStatusHandler.CommandBarButtonStatusChanged -= CommandBarButtonStatusHandler_CommandBarButtonStatusChanged;
