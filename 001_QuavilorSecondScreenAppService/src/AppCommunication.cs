@@ -174,7 +174,7 @@ namespace Quavilor.SecondScreen.AppService
 			Log.Write($"(+) methodName = {methodName}");
             bool isSuccess = false;
 
-            defaultReturnValue = Convert.ChangeType(defaultReturnValue, typeof(T));
+            defaultReturnValue = defaultReturnValue == null ? default(T) : Convert.ChangeType(defaultReturnValue, typeof(T));
             T returnValue = (T)defaultReturnValue;
             MessageContainer messageContainer = new MessageContainer(methodName, parameters);
             ValueSet requestMessage = messageContainer.ToValueSet();

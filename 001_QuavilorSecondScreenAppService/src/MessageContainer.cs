@@ -177,7 +177,8 @@ namespace Quavilor.SecondScreen.AppService
                         // void return type does not return result.
                         if (returnType == typeof(void))
                         {
-                            Task.Run(() => { returnValue = methodInfo?.Invoke(selectedInstance, Parameters); });
+                            Task.Run(() => { returnValue = methodInfo?.Invoke(selectedInstance, Parameters); })
+                                .ContinueWith(task => Log.Write($"Exception : {task.Exception}"), TaskContinuationOptions.OnlyOnFaulted);
                         }
                         else
                         {

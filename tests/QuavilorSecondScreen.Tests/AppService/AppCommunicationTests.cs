@@ -42,6 +42,7 @@ namespace Quavilor.SecondScreen.Tests.AppService
 
             Assert.True(await proxy.IsDesktopAppInstalled("GaldaRio"));
             Assert.False(await proxy.IsDesktopAppInstalled("Other"));
+            Assert.True(await proxy.Channel.RunMethodAsync<bool>(methodName: nameof(Desktop.IsDesktopAppInstalled), parameters: new object[] { "GaldaRio" }));
         }
 
         [Fact]
