@@ -251,15 +251,21 @@ namespace Quavilor.SecondScreen.MCF
             // discovery.
             if (IsDiscovering)
             {
-                foreach (var foundDevice in FoundDevices)
+                lock (this)
                 {
-                    DeviceFound?.Invoke(this, foundDevice);
+                    foreach (var foundDevice in FoundDevices)
+                    {
+                        DeviceFound?.Invoke(this, foundDevice);
+                    }
                 }
                 StartDiscoveryTimer();
                 return;
             }
             IsDiscovering = true;
-            FoundDevices.Clear();
+            lock (this)
+            {
+                FoundDevices.Clear();
+            }
 
             if (!IsInitialized)
             {
@@ -384,6 +390,7 @@ namespace Quavilor.SecondScreen.MCF
             Log.Write("(+) IsInitialized = " + IsInitialized.ToString());
             IsAdvertising = false;
             StopAdevertisementRetryTimer();
+            StopAdvertisementTimer();
             discoveryManager.AdvertisementStatusChanged -= DiscoveryManager_AdvertisementStatusChanged;
 
             ErrorCode result = (ErrorCode)discoveryManager.StopAdvertisement();
@@ -553,8 +560,9 @@ namespace Quavilor.SecondScreen.MCF
 
         /// <summary>
         /// The scan runs on the thread pool so SDK callbacks return immediately. The lock
-        /// serializes scans with each other and with Initialize and Deinitialize, so FoundDevices
-        /// is never modified concurrently. Device events are raised while the lock is held.
+        /// serializes scans with each other, with StartDiscovery's replay and clearing, and with
+        /// Initialize and Deinitialize, so FoundDevices is never modified concurrently. Device
+        /// events are raised while the lock is held.
         /// </summary>
         private void OnDeviceFound()
         {
