@@ -11,6 +11,14 @@ namespace Quavilor.GaldaRio.WPF.Controls
     /// </summary>
     public class BadgeBase : UserControl
     {
+        public BadgeBase()
+        {
+            // The container's descriptors would keep the badge alive, so it stops following the
+            // container while it is out of the tree and follows it again when loaded.
+            Loaded += BadgeBase_Loaded;
+            Unloaded += BadgeBase_Unloaded;
+        }
+
         public static readonly DependencyProperty TargetContainerProperty = DependencyProperty.Register(nameof(TargetContainer), typeof(object), typeof(BadgeBase), new PropertyMetadata(null, new PropertyChangedCallback(TargetContainerPropertyChangedCallback)));
         public object TargetContainer
         {
@@ -65,6 +73,16 @@ namespace Quavilor.GaldaRio.WPF.Controls
             // values.
             RegisterIsMouseOverChangedEventHandler(newTargetContainer);
             RegisterIsPressedChangedEventHandler(newTargetContainer);
+        }
+
+        private void BadgeBase_Loaded(object sender, RoutedEventArgs e)
+        {
+            OnTargetContainerChanged(TargetContainer, TargetContainer);
+        }
+
+        private void BadgeBase_Unloaded(object sender, RoutedEventArgs e)
+        {
+            OnTargetContainerChanged(TargetContainer, null);
         }
 
         private void RegisterIsMouseOverChangedEventHandler(object targetContainer)

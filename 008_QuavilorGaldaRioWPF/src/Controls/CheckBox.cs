@@ -70,6 +70,11 @@ namespace Quavilor.GaldaRio.WPF.Controls
         private FrameworkElement _checkBoxIcon;
 
         /// <summary>
+        /// The window whose breakpoint changes this control follows while it is loaded.
+        /// </summary>
+        private IWindowBreakpointRangeTypeProvider _windowBreakpointRangeTypeProvider;
+
+        /// <summary>
         /// Initializes an instance of this class.
         /// </summary>
         public CheckBox()
@@ -434,6 +439,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
                 UpdateIconMargin(WindowUtil.GetWindowBreakpointRangeType(this));
                 
                 source.WindowBreakpointRangeTypeChanged += Window_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = source;
             }
 
             _isLoaded = true;
@@ -449,6 +455,13 @@ namespace Quavilor.GaldaRio.WPF.Controls
         private void CheckBox_Unloaded(object sender, RoutedEventArgs e)
         {
             _isLoaded = false;
+
+            // The window's event would keep this control alive; Loaded subscribes again.
+            if (_windowBreakpointRangeTypeProvider != null)
+            {
+                _windowBreakpointRangeTypeProvider.WindowBreakpointRangeTypeChanged -= Window_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = null;
+            }
         }
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)

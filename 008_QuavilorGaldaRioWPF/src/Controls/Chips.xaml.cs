@@ -9,6 +9,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
     {
         public Chips()
         {
+            InitializeComponent();
         }
     }
 }

@@ -30,6 +30,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
         {
             // The handler opens ContextMenu; if no ContextMenu is set, a click does nothing.
             Click += CommandBarMoreOptionsButton_Click;
+
+            // Each button gets its own collection. As a current value, it gives way to a collection
+            // that is set or bound.
+            SetCurrentValue(MoreOptionsItemsProperty, new ObservableCollection<MenuFlyoutItem>());
         }
 
         #region Dependency properties
@@ -61,9 +65,6 @@ namespace Quavilor.GaldaRio.WPF.Controls
         /// </summary>
         public ObservableCollection<MenuFlyoutItem> MoreOptionsItems
         {
-            // The default collection in the metadata is a single instance shared by every
-            // CommandBarMoreOptionsButton that never sets its own, so items added through one
-            // button appear in all such buttons.
             get { return (ObservableCollection<MenuFlyoutItem>)GetValue(MoreOptionsItemsProperty); }
             set { SetValue(MoreOptionsItemsProperty, value); }
         }

@@ -585,6 +585,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
                 if (ShouldAnimate())
                 {
+                    // Set before the reopen below, which raises DropDownOpened at once; that handler
+                    // then returns early instead of replaying the open.
+                    _isClosingAnimationRunning = true;
+
                     // Prevent the popup from closing.
                     IsDropDownOpen = true;
 

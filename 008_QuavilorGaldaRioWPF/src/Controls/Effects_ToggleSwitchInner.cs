@@ -467,6 +467,9 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private void RemoveAllAnimations()
         {
+            // The drag's thumb animation holds Value too, and it is not among the storyboards.
+            BeginAnimation(RangeBase.ValueProperty, null);
+
             if (_animations.Count == 0)
             {
                 return;
@@ -654,10 +657,11 @@ namespace Quavilor.GaldaRio.WPF.Controls
         }
 
         /// <summary>
-        /// Only copies the state into the field; it does not change IsOn.
+        /// Flips IsOn and copies the new state into the field.
         /// </summary>
         public void Toggle()
         {
+            _toggleSwitchInner.IsOn = !_toggleSwitchInner.IsOn;
             _toggleSwitchInner.ToggleState = ToggleState;
         }
 

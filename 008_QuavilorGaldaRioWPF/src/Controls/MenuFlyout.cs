@@ -34,6 +34,11 @@ namespace Quavilor.GaldaRio.WPF.Controls
         /// Stores the previous pop-up animation
         /// </summary>
         private PopupAnimation _prevPopupAnimation;
+
+        /// <summary>
+        /// Whether the pop-up animation key was missing and added here, so the rollback removes it
+        /// </summary>
+        private bool _isPopupAnimationKeyAdded;
         #endregion
 
         #region Constructors
@@ -223,24 +228,29 @@ namespace Quavilor.GaldaRio.WPF.Controls
             if (Application.Current.Resources.Contains(SystemParameters.MenuPopupAnimationKey))
             {
                 // Keeps the previous value so RollBackSystemMenuPopupAnimation can put it back.
-                // When the key was missing, the else branch adds it and _prevPopupAnimation keeps
-                // its earlier value, which is the enum default on first use.
+                // When the key was missing, the else branch adds it and marks it for removal.
                 _prevPopupAnimation = (PopupAnimation)Application.Current.Resources[SystemParameters.MenuPopupAnimationKey];
                 Application.Current.Resources[SystemParameters.MenuPopupAnimationKey] = popupAnimation;
             }
             else
             {
+                _isPopupAnimationKeyAdded = true;
                 Application.Current.Resources.Add(SystemParameters.MenuPopupAnimationKey, popupAnimation);
             }
         }
 
         private void RollBackSystemMenuPopupAnimation()
         {
-            if (Application.Current.Resources.Contains(SystemParameters.MenuPopupAnimationKey))
+            // A key that ChangeSystemMenuPopupAnimation added is removed again, so the system
+            // setting applies to other menus.
+            if (_isPopupAnimationKeyAdded)
             {
-                // Only writes back when the key exists. After the first
-                // ChangeSystemMenuPopupAnimation call the key always exists, so this restores
-                // whatever _prevPopupAnimation holds.
+                _isPopupAnimationKeyAdded = false;
+                Application.Current.Resources.Remove(SystemParameters.MenuPopupAnimationKey);
+            }
+            else if (Application.Current.Resources.Contains(SystemParameters.MenuPopupAnimationKey))
+            {
+                // Only writes back when the key exists.
                 Application.Current.Resources[SystemParameters.MenuPopupAnimationKey] = _prevPopupAnimation;
             }
         }

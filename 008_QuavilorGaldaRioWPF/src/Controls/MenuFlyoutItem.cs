@@ -86,6 +86,22 @@ namespace Quavilor.GaldaRio.WPF.Controls
             return currentPoint < parentPoint;
         }
 
+        /// <summary>
+        /// The corner next to the parent item: top-right when the submenu is on the left, else
+        /// top-left, also when ShouldPopupLocatedOnLeft throws because it can tell no side.
+        /// </summary>
+        private Point GetSubPopupRenderTransformOrigin()
+        {
+            try
+            {
+                return ShouldPopupLocatedOnLeft() ? new Point(1, 0) : new Point(0, 0);
+            }
+            catch (Exception)
+            {
+                return new Point(0, 0);
+            }
+        }
+
         private double GetCurrentPointX()
         {
             return this.PointToScreen(new Point(0, 0)).X;
@@ -149,7 +165,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
             subMenuPopupGrid.RenderTransform = new ScaleTransform(0.8, 0.8);
             // The scale origin is the corner nearest the parent item, top-right when the submenu
             // is on the left, so the submenu grows away from it.
-            subMenuPopupGrid.RenderTransformOrigin = ShouldPopupLocatedOnLeft() ? new Point(1, 0) : new Point(0, 0);
+            subMenuPopupGrid.RenderTransformOrigin = GetSubPopupRenderTransformOrigin();
 
             var xAnimation = new DoubleAnimationUsingKeyFrames();
             xAnimation.KeyFrames.Add(
@@ -181,7 +197,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
         private void ShowSubPopupWithoutAnimation(Grid subMenuPopupGrid)
         {
             subMenuPopupGrid.RenderTransform = new ScaleTransform(1, 1);
-            subMenuPopupGrid.RenderTransformOrigin = ShouldPopupLocatedOnLeft() ? new Point(1, 0) : new Point(0, 0);
+            subMenuPopupGrid.RenderTransformOrigin = GetSubPopupRenderTransformOrigin();
             // Clearing the opacity animation first is needed, because an active animation would
             // override the local value set next.
             subMenuPopupGrid.BeginAnimation(OpacityProperty, null);

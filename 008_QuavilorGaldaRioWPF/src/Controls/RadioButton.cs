@@ -138,6 +138,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private void RadioButton_Unchecked(object sender, RoutedEventArgs e)
         {
+            // Leaving the checked state stops a running check animation, which then raises no
+            // Completed, so the flag is cleared here.
+            _isCheckedAnimationRunning = false;
+
             if (_isLoaded == false)
             {
                 return;

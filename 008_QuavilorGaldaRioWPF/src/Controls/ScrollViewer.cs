@@ -45,6 +45,8 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private ScrollBar _horizontalScrollBar;
 
+        private IWindowBreakpointRangeTypeProvider _windowBreakpointRangeTypeProvider;
+
         private const double _contentAreaWideMaxWidth = 2016;
 
         private const double _contentAreaNarrowMaxWidth = 1344;
@@ -68,12 +70,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
             _resourceDictionary = (ResourceDictionary)Application.LoadComponent(new Uri(resourceDictionaryRelativePath, UriKind.Relative));
 
             Loaded += ScrollViewer_Loaded;
-
-            // Property changes are watched through descriptors. These hold a reference to this
-            // control for as long as the handlers stay attached.
-            DependencyPropertyDescriptor.FromProperty(Responsiveness.IsFlexibleSpacingProperty, typeof(ScrollViewer)).AddValueChanged(this, ScrollViewer_IsFlexibleSpacingChanged);
-            DependencyPropertyDescriptor.FromProperty(ScrollViewerProperties.IsMaskingRoundCornerProperty, typeof(ScrollViewer)).AddValueChanged(this, ScrollViewer_IsMaskingRoundCornerChanged);
-            DependencyPropertyDescriptor.FromProperty(ScrollViewerProperties.VerticalScrollBarMarginProperty, typeof(ScrollViewer)).AddValueChanged(this, ScrollViewer_VerticalScrollBarMarginChanged);
+            Unloaded += ScrollViewer_Unloaded;
         }
 
         /// <summary>
@@ -102,8 +99,14 @@ namespace Quavilor.GaldaRio.WPF.Controls
         {
             // If the window is not yet known, or does not provide breakpoint changes, the bar
             // width is set only at load and on spacing changes.
+            // Attached from the template and again on each load, so an earlier subscription is
+            // removed first.
             if (Window.GetWindow(this) is IWindowBreakpointRangeTypeProvider wind)
+            {
+                wind.WindowBreakpointRangeTypeChanged -= Window_WindowBreakpointRangeTypeChanged;
                 wind.WindowBreakpointRangeTypeChanged += Window_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = wind;
+            }
         }
 
         private void AttachScrollViewerEventHandler()
@@ -586,9 +589,33 @@ namespace Quavilor.GaldaRio.WPF.Controls
         /// </summary>
         private void ScrollViewer_Loaded(object sender, RoutedEventArgs e)
         {
+            // Property changes are watched through descriptors while the control is loaded. These
+            // hold a reference to this control until Unloaded removes them.
+            DependencyPropertyDescriptor.FromProperty(Responsiveness.IsFlexibleSpacingProperty, typeof(ScrollViewer)).AddValueChanged(this, ScrollViewer_IsFlexibleSpacingChanged);
+            DependencyPropertyDescriptor.FromProperty(ScrollViewerProperties.IsMaskingRoundCornerProperty, typeof(ScrollViewer)).AddValueChanged(this, ScrollViewer_IsMaskingRoundCornerChanged);
+            DependencyPropertyDescriptor.FromProperty(ScrollViewerProperties.VerticalScrollBarMarginProperty, typeof(ScrollViewer)).AddValueChanged(this, ScrollViewer_VerticalScrollBarMarginChanged);
+            AttachWindowBreakpointRangeTypeChangedEventHandler();
+
             SetScrollContentMaxWidthAndMargin();
             SetScrollContentOpacityMask();
             SetVerticalScrollBarMargin();
+        }
+
+        /// <summary>
+        /// The descriptors and the window's event would keep this control alive; Loaded attaches
+        /// them again.
+        /// </summary>
+        private void ScrollViewer_Unloaded(object sender, RoutedEventArgs e)
+        {
+            DependencyPropertyDescriptor.FromProperty(Responsiveness.IsFlexibleSpacingProperty, typeof(ScrollViewer)).RemoveValueChanged(this, ScrollViewer_IsFlexibleSpacingChanged);
+            DependencyPropertyDescriptor.FromProperty(ScrollViewerProperties.IsMaskingRoundCornerProperty, typeof(ScrollViewer)).RemoveValueChanged(this, ScrollViewer_IsMaskingRoundCornerChanged);
+            DependencyPropertyDescriptor.FromProperty(ScrollViewerProperties.VerticalScrollBarMarginProperty, typeof(ScrollViewer)).RemoveValueChanged(this, ScrollViewer_VerticalScrollBarMarginChanged);
+
+            if (_windowBreakpointRangeTypeProvider != null)
+            {
+                _windowBreakpointRangeTypeProvider.WindowBreakpointRangeTypeChanged -= Window_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = null;
+            }
         }
         #endregion
 

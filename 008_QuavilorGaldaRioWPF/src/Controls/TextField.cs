@@ -238,11 +238,13 @@ namespace Quavilor.GaldaRio.WPF.Controls
             UISettingsWrapper.Instance.AddListener(this);
         }
 
+        /// <summary>
+        /// Loaded and Unloaded stay attached, so a control that is loaded again adds its listeners
+        /// again.
+        /// </summary>
         private void RemoveEventHandlers()
         {
             AppThemeProvider.Instance.RemoveListener(this);
-            Loaded -= TextField_Loaded;
-            Unloaded -= TextField_Unloaded;
 
             UISettingsWrapper.Instance.RemoveListener(this);
         }
@@ -257,8 +259,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private void OnTypeChanged()
         {
-            // Read and cleared in ErrorMessageTextBlock_IsVisibleChanged.
-            _isTypeChanged = true;
+            // Read and cleared in ErrorMessageTextBlock_IsVisibleChanged. Before the template is
+            // applied there is no error block whose change could be skipped, so a Type set at
+            // initialization sets nothing.
+            _isTypeChanged = _errorMessageTextBlock != null;
         }
 
         private void OnIconChanged()
@@ -437,6 +441,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
         #region TextField events
         private void TextField_Loaded(object sender, RoutedEventArgs e)
         {
+            // Unloaded removed these listeners; adding a listener that is already there keeps one.
+            AppThemeProvider.Instance.AddListener(this);
+            UISettingsWrapper.Instance.AddListener(this);
+
             // Breakpoint tracking needs a window that implements the provider. Otherwise the wide
             // defaults stay.
             if (Window.GetWindow(this) is IWindowBreakpointRangeTypeProvider windowBreakpointRangeTypeProvider)

@@ -40,15 +40,14 @@ namespace Quavilor.GaldaRio.WPF.Converters
                 return DependencyProperty.UnsetValue;
             }
 
-            // A value whose runtime type is not exactly targetType makes the conversion fail, even
-            // if it could be assigned; a null TrueValue or FalseValue skips this check and may be
-            // returned.
-            if (TrueValue != null && TrueValue.GetType() != targetType)
+            // A value that cannot be assigned to targetType makes the conversion fail; a null
+            // TrueValue or FalseValue skips this check and may be returned.
+            if (TrueValue != null && !targetType.IsInstanceOfType(TrueValue))
             {
                 return DependencyProperty.UnsetValue;
             }
 
-            if (FalseValue != null && FalseValue.GetType() != targetType)
+            if (FalseValue != null && !targetType.IsInstanceOfType(FalseValue))
             {
                 return DependencyProperty.UnsetValue;
             }

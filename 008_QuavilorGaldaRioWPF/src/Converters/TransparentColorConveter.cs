@@ -16,15 +16,16 @@ namespace Quavilor.GaldaRio.WPF.Converters
             {
                 System.Windows.Media.Color color = (System.Windows.Media.Color)value;
                 // A missing or non-numeric parameter means fully opaque. The parameter is an
-                // opacity from 0 to 1; 0.5 gives alpha round(127.5) = 128.
-                if (parameter == null || !double.TryParse(parameter.ToString(), out double alpha))
+                // opacity from 0 to 1, written with a dot as in XAML; 0.5 gives alpha
+                // round(127.5) = 128, and values outside 0 to 1 are held to it.
+                if (parameter == null || !double.TryParse(parameter.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double alpha))
                 {
                     alpha = 1;
                 }
 
                 // The source alpha is discarded and replaced entirely by the parameter.
                 return System.Windows.Media.Color.FromArgb(
-                    (byte)System.Math.Round(255 * alpha),
+                    (byte)System.Math.Round(255 * System.Math.Max(0, System.Math.Min(1, alpha))),
                     color.R,
                     color.G,
                     color.B);

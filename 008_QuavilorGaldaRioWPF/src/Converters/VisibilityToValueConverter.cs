@@ -29,14 +29,14 @@ namespace Quavilor.GaldaRio.WPF.Converters
                 return DependencyProperty.UnsetValue;
             }
 
-            // TrueValue and FalseValue must have exactly the binding target type; for example, a
+            // TrueValue and FalseValue must be assignable to the binding target type; for example, a
             // boxed int bound to a double property yields UnsetValue instead of being converted.
-            if (TrueValue != null && TrueValue.GetType() != targetType)
+            if (TrueValue != null && !targetType.IsInstanceOfType(TrueValue))
             {
                 return DependencyProperty.UnsetValue;
             }
 
-            if (FalseValue != null && FalseValue.GetType() != targetType)
+            if (FalseValue != null && !targetType.IsInstanceOfType(FalseValue))
             {
                 return DependencyProperty.UnsetValue;
             }
