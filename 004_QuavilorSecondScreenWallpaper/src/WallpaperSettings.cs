@@ -271,12 +271,14 @@ namespace Quavilor.SecondScreen.Wallpaper {
 
     void RegistryWatcher_EventArrived(object sender, EventArrivedEventArgs e) {
       Log.Write("(+)");
-      try {
-        // Every registry event re-reads all settings, not just the key that changed.
-        UpdateSettings();
-        OnWallpaperSettingsChanged();
-      } catch (Exception ex) {
-        Log.Write("Exception : " + ex.Message);
+      lock (watcherLock) {
+        try {
+          // Every registry event re-reads all settings, not just the key that changed.
+          UpdateSettings();
+          OnWallpaperSettingsChanged();
+        } catch (Exception ex) {
+          Log.Write("Exception : " + ex.Message);
+        }
       }
     }
 
@@ -310,12 +312,13 @@ namespace Quavilor.SecondScreen.Wallpaper {
         Log.Write("Exception : " + e.Message);
       }
     }
-    readonly object fileWatcherLock = new object();
     /// <summary>
-    /// Watcher events may come on several threads at once; they are handled one at a time.
+    /// Registry and file watcher events may come on several threads at once; they are handled one
+    /// at a time, so the shared file list is rebuilt by one of them at a time.
     /// </summary>
+    readonly object watcherLock = new object();
     void FileWatcher_Changed(object sender, FileSystemEventArgs e) {
-      lock (fileWatcherLock) {
+      lock (watcherLock) {
         try {
           Log.Write("e.Name = " + e.Name);
           // Double-checks the name because Changed and Deleted share this handler.
