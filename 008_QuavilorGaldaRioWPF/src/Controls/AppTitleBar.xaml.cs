@@ -135,8 +135,9 @@ namespace Quavilor.GaldaRio.WPF.Controls
                     if (_tabletModeWatcher != null)
                     {
                         _tabletModeWatcher.Initialize(_window);
-                        // Handlers are added on every Loaded without being removed, so reloading
-                        // the control subscribes again.
+                        // Runs on every Loaded, so each handler is removed before it is added and
+                        // reloading the control keeps one subscription.
+                        _tabletModeWatcher.TabletModeChanged -= TitleBar_TabletModeChanged;
                         _tabletModeWatcher.TabletModeChanged += TitleBar_TabletModeChanged;
                     }
                     _isTabletMode = TabletModeUtil.IsTabletMode(_window);
@@ -147,6 +148,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
                     if (_maxButtonWatcher != null && _isWindows11)
                     {
                         _maxButtonWatcher.Initialize(_window);
+                        _maxButtonWatcher.PointerInMaxButtonChanged -= TitleBar_PointerInMaxButtonChanged;
                         _maxButtonWatcher.PointerInMaxButtonChanged += TitleBar_PointerInMaxButtonChanged;
                         _maxButtonWatcher.SetTabletMode(_isTabletMode);
                         MaxRestoreButton.IsHitTestVisible = false;
@@ -155,6 +157,8 @@ namespace Quavilor.GaldaRio.WPF.Controls
                     if (_primaryScreenOrientationChangedWatcher != null)
                     {
                         _isLandscape = _primaryScreenOrientationChangedWatcher.IsLandScape;
+                        _primaryScreenOrientationChangedWatcher.ScreenOrientationChanged
+                            -= PrimaryScreenOrientationChangedWatcher_ScreenOrientationChanged;
                         _primaryScreenOrientationChangedWatcher.ScreenOrientationChanged
                             += PrimaryScreenOrientationChangedWatcher_ScreenOrientationChanged;
                     }
@@ -508,10 +512,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
         public void ReceiveEvent(AppThemeUpdatedEventArgs args)
         {
             // Theme events may arrive off the UI thread, so the repaint is marshalled to the
-            // dispatcher. It resets to None even if the window is inactive.
+            // dispatcher. A disabled button or an inactive window keeps the disabled colours.
             this.Dispatcher?.InvokeAsync(() =>
             {
-                UpdateMaxRestoreButtonColor(ControlStatusTypes.None);
+                UpdateMaxRestoreButtonColor(MaxRestoreButton.IsEnabled && _isWindowsActivated ? ControlStatusTypes.None : ControlStatusTypes.Disabled);
             });
         }
     }

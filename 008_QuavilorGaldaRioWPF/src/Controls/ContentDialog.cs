@@ -697,9 +697,9 @@ namespace Quavilor.GaldaRio.WPF.Controls
                 return false;
             }
 
-            // Exact equality on doubles is used; at the bottom offset plus viewport equals the
-            // extent, and any tiny remainder keeps the bottom indicator showing.
-            if (args.ViewportHeight + args.VerticalOffset == args.ExtentHeight)
+            // At the bottom offset plus viewport reaches the extent; a remainder under one unit,
+            // left by layout rounding at fractional display scaling, counts as the bottom too.
+            if (args.ExtentHeight - (args.ViewportHeight + args.VerticalOffset) < 1)
             {
                 return false;
             }
@@ -935,10 +935,11 @@ namespace Quavilor.GaldaRio.WPF.Controls
             get => base.Content;
             set
             {
-                // Initialisation runs before the new content is stored, so the check in
-                // GetTargetElement sees the previous content.
-                _textScaler.Initialize(GetTargetElement());
+                // The scaler is set up again after the new content is stored, since the content
+                // kind decides in GetTargetElement whether the presenter is scaled.
+                _textScaler.Cleanup();
                 base.Content = value;
+                _textScaler.Initialize(GetTargetElement());
             }
         }
 

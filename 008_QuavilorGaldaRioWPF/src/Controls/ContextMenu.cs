@@ -302,9 +302,9 @@ namespace Quavilor.GaldaRio.WPF.Controls
                 if (item is MenuItem menuItem)
                 {
                     UpdateIsTrimmed(menuItem);
-                    // Untrimmed items get an empty tooltip rather than the header, so only cut-off
-                    // text shows a tooltip.
-                    menuItem.ToolTip = menuItem.IsTextTrimmed ? menuItem.Header : string.Empty;
+                    // Untrimmed items get no tooltip rather than the header, so only cut-off text
+                    // shows a tooltip.
+                    menuItem.ToolTip = menuItem.IsTextTrimmed ? menuItem.Header : null;
                 }
             }
         }

@@ -477,9 +477,11 @@ namespace Quavilor.GaldaRio.WPF.Controls
                 {
                     SetDropdownItemFocusVisualStyle();
 
-                    // Listens for scrolling only when the list can actually scroll.
+                    // Listens for scrolling only when the list can actually scroll. Removed first,
+                    // so containers generated again keep one handler.
                     if (_hasScrollViewer)
                     {
+                        _scrollViewer.ScrollChanged -= ScrollViewer_ScrollChanged;
                         _scrollViewer.ScrollChanged += ScrollViewer_ScrollChanged;
                     }
                 }
@@ -491,9 +493,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private void Dropdown_ToolTipOpening(object sender, ToolTipEventArgs e)
         {
-            // An empty string here keeps the tooltip from showing anything when the selected text
-            // fits.
+            // When the selected text fits, the opening is cancelled so no empty tooltip shows; the
+            // empty string keeps a tooltip set, so this handler runs again on the next hover.
             ToolTip = _isTrimmed ? SelectionBoxItem : string.Empty;
+            e.Handled = !_isTrimmed;
         }
 
         private void ScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)

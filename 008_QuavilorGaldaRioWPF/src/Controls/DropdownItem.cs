@@ -56,10 +56,11 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private void DropdownItem_ToolTipOpening(object sender, ToolTipEventArgs e)
         {
-            // Clears the tooltip when the text fits, so that no empty tooltip appears.
+            // Cancels the opening when the text fits, so that no tooltip appears and the tooltip
+            // is kept for when the text is cut off.
             if (!_isTrimmed)
             {
-                ToolTip = string.Empty;
+                e.Handled = true;
             }
         }
     }

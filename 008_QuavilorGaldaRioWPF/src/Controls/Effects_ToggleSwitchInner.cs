@@ -90,9 +90,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
                 if (_toggleSwitachAutomationPeer != null)
                 {
-                    // The peer reports the old and new state, so _prevIsOn must be updated only
-                    // after this call.
-                    _toggleSwitachAutomationPeer.RaisePropertyChangedEvent(TogglePatternIdentifiers.ToggleStateProperty, GetToggleState(_prevIsOn), GetToggleState(value));
+                    // The peer reports the old and new state. The old state is the opposite of value,
+                    // since an equal value returned above; the property callback may already have
+                    // set _prevIsOn to value.
+                    _toggleSwitachAutomationPeer.RaisePropertyChangedEvent(TogglePatternIdentifiers.ToggleStateProperty, GetToggleState(!value), GetToggleState(value));
                 }
 
                 _prevIsOn = value;

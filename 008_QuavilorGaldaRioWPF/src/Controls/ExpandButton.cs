@@ -50,7 +50,8 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private void OnIsExpandedChanged(bool status)
         {
-            IsExpanded = status;
+            // A current value, so a one-way binding on IsExpanded stays in place.
+            SetCurrentValue(IsExpandedProperty, status);
         }
 
         private void InitExpndButton()
@@ -76,6 +77,8 @@ namespace Quavilor.GaldaRio.WPF.Controls
                 return;
             }
 
+            // Removed first, so repeated clicks keep one handler on the shared storyboard.
+            _storyboard.Completed -= Storyboard_Completed;
             _storyboard.Completed += Storyboard_Completed;
             // Begun as controllable so that Remove can stop it and clear its values later.
             _storyboard.Begin(this, true);

@@ -60,8 +60,8 @@ namespace Quavilor.GaldaRio.WPF.Controls
             try
             {
                 // Only absolute, well-formed addresses are launched. Relative or malformed values
-                // do nothing.
-                if (Uri.IsWellFormedUriString(NavigateUri.ToString(), UriKind.Absolute))
+                // do nothing. The address is checked as written, since ToString unescapes it.
+                if (Uri.IsWellFormedUriString(NavigateUri.OriginalString, UriKind.Absolute))
                 {
                     // async void, so launch failures are caught here and ignored. They never reach
                     // the caller.

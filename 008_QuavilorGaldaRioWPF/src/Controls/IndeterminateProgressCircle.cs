@@ -65,7 +65,11 @@ namespace Quavilor.GaldaRio.WPF.Controls
                 indeterminateProgressCircleControl.StopAnimation();
                 indeterminateProgressCircleControl.UpdateCircleScale();
                 indeterminateProgressCircleControl.PrepareAnimation();
-                indeterminateProgressCircleControl.BeginAnimation();
+                // Runs only while shown, as in OnApplyTemplate; IsVisibleChanged starts it later.
+                if (indeterminateProgressCircleControl.IsVisible)
+                {
+                    indeterminateProgressCircleControl.BeginAnimation();
+                }
             }
         }
 

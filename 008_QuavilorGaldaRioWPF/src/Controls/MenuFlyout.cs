@@ -272,8 +272,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private void ShowMenuFlyoutPopupWithAnimation()
         {
-            // Opening grows the popup from 0.8 to 1 over 350 ms while fading in over 150 ms. The
-            // starting scale has to stay in step with the 0.8 divisor in GetPopupPlacement.
+            // Opening grows the popup from 0.8 to 1 over 350 ms while fading in over 150 ms.
             this.RenderTransform = new ScaleTransform(0.8, 0.8);
 
             DoubleAnimationUsingKeyFrames scaleXAnimation = new DoubleAnimationUsingKeyFrames();
@@ -365,7 +364,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
                     menuFlyoutItem.ToolTip = menuFlyoutItem.IsTextTrimmed
                         ? menuFlyoutItem.Header
-                        : string.Empty;
+                        : null;
                 }
             }
         }
@@ -495,10 +494,9 @@ namespace Quavilor.GaldaRio.WPF.Controls
         {
             DpiScale dpi = VisualTreeHelper.GetDpi(this.PlacementTarget);
 
-            // Undoes the 0.8 starting scale of the open animation: if the popup is measured at 80%
-            // of its width, 80 / 0.8 = 100 is its full width. The divisor must match the
-            // ScaleTransform factor used when showing and hiding.
-            double popupWidth = popupSize.Width / 0.8;
+            // The popup is measured without its render transform, so the 0.8 starting scale of the
+            // open animation does not change its width.
+            double popupWidth = popupSize.Width;
 
             return new[]
             {

@@ -20,6 +20,11 @@ namespace Quavilor.GaldaRio.WPF.Controls
         private bool _isCheckedAnimationRunning;
         private bool _isLoaded;
 
+        /// <summary>
+        /// The window whose breakpoint changes this control follows while it is loaded.
+        /// </summary>
+        private IWindowBreakpointRangeTypeProvider _windowBreakpointRangeTypeProvider;
+
         public RadioButton()
         {
             Loaded += RadioButton_Loaded;
@@ -56,6 +61,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
             if (Window.GetWindow(this) is IWindowBreakpointRangeTypeProvider windowBreakpointRangeTypeProvider)
             {
                 windowBreakpointRangeTypeProvider.WindowBreakpointRangeTypeChanged += RadioButton_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = windowBreakpointRangeTypeProvider;
                 UpdateValueOfIsNarrowWindow(WindowUtil.GetWindowBreakpointRangeType(this));
             }
 
@@ -78,6 +84,13 @@ namespace Quavilor.GaldaRio.WPF.Controls
         private void RadioButton_Unloaded(object sender, RoutedEventArgs e)
         {
             _isLoaded = false;
+
+            // The window's event would keep this control alive; Loaded subscribes again.
+            if (_windowBreakpointRangeTypeProvider != null)
+            {
+                _windowBreakpointRangeTypeProvider.WindowBreakpointRangeTypeChanged -= RadioButton_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = null;
+            }
         }
 
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
@@ -112,6 +125,8 @@ namespace Quavilor.GaldaRio.WPF.Controls
                 return;
             }
 
+            // Removed first, so repeated checks keep one handler on the template's storyboard.
+            animation.Completed -= RadioButtonCheckedAnimation_Completed;
             animation.Completed += RadioButtonCheckedAnimation_Completed;
 
             // The flag is set before GoToState so the Completed handler accepts the finish of this

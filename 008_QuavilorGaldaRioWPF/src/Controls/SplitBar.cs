@@ -9,8 +9,14 @@ namespace Quavilor.GaldaRio.WPF.Controls {
     /// Grid splitter whose column width follows the window's breakpoint range.
     /// </summary>
     public class SplitBar : System.Windows.Controls.GridSplitter {
+        /// <summary>
+        /// The window whose breakpoint changes this splitter follows while it is loaded.
+        /// </summary>
+        private IWindowBreakpointRangeTypeProvider _windowBreakpointRangeTypeProvider;
+
         public SplitBar() {
             Loaded += SplitBar_Loaded;
+            Unloaded += SplitBar_Unloaded;
         }
 
         private void UpdateWidth(WindowBreakpointRangeType windowBreakpointRange) {
@@ -32,12 +38,20 @@ namespace Quavilor.GaldaRio.WPF.Controls {
 
             // Starts from the window's current width; only windows exposing the provider interface
             // update it later.
-            UpdateWidth(WindowUtil.GetWindowBreakpointRangeType(window.Width));
+            UpdateWidth(WindowUtil.GetWindowBreakpointRangeType(window.ActualWidth));
 
             if (window is IWindowBreakpointRangeTypeProvider provider) {
-                // Subscribed on each Loaded with no matching unsubscribe, so a splitter loaded
-                // again receives the event more than once.
+                // Subscribed on each Loaded and removed on Unloaded, so a splitter loaded again
+                // receives the event once and the window does not keep a removed splitter.
                 provider.WindowBreakpointRangeTypeChanged += Window_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = provider;
+            }
+        }
+
+        private void SplitBar_Unloaded(object sender, RoutedEventArgs e) {
+            if (_windowBreakpointRangeTypeProvider != null) {
+                _windowBreakpointRangeTypeProvider.WindowBreakpointRangeTypeChanged -= Window_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = null;
             }
         }
 

@@ -195,6 +195,11 @@ namespace Quavilor.GaldaRio.WPF.Controls
         private TextBlock? _errorMessageTextBlock;
         private Border? _bottomBorder;
 
+        /// <summary>
+        /// The window whose breakpoint changes this control follows while it is loaded.
+        /// </summary>
+        private IWindowBreakpointRangeTypeProvider? _windowBreakpointRangeTypeProvider;
+
         private TextScaler<ScrollViewer> _textScaler = new TextScaler<ScrollViewer>();
 
         public TextField()
@@ -451,6 +456,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
             {
                 UpdateTextFieldMargin(WindowUtil.GetWindowBreakpointRangeType(this));
                 windowBreakpointRangeTypeProvider.WindowBreakpointRangeTypeChanged += Window_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = windowBreakpointRangeTypeProvider;
             }
 
             // Re-initialized on every load because Unloaded calls Cleanup.
@@ -462,6 +468,13 @@ namespace Quavilor.GaldaRio.WPF.Controls
             // Unsubscribes from theme and text-scale notifications so the singletons stop calling
             // a control that is not shown.
             RemoveEventHandlers();
+
+            // The window's event would keep this control alive; Loaded subscribes again.
+            if (_windowBreakpointRangeTypeProvider != null)
+            {
+                _windowBreakpointRangeTypeProvider.WindowBreakpointRangeTypeChanged -= Window_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = null;
+            }
 
             _textScaler.Cleanup();
         }

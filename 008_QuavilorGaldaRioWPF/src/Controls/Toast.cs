@@ -108,9 +108,9 @@ namespace Quavilor.GaldaRio.WPF.Controls
             storyboard.Begin(ToastContent);
             ReadToastMessageByNarrator();
 
-            // MaxWidth is set from the window's declared Width here, but later updates use the
-            // actual new size from SizeChanged.
-            UpdateMaxWidth(WindowUtil.GetWindowBreakpointRangeType(window.Width));
+            // MaxWidth is set from the window's actual width here, as later updates from
+            // SizeChanged are.
+            UpdateMaxWidth(WindowUtil.GetWindowBreakpointRangeType(window.ActualWidth));
 
             AddToastIntoPlacementPanel(panel);
             return true;

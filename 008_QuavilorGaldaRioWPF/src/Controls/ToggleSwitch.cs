@@ -17,10 +17,12 @@ namespace Quavilor.GaldaRio.WPF.Controls
         private ToggleSwitchInner _toggleSwitchInner;
         private ToggleButton _mainToggleButton;
         private bool _isPrevOn;
+        private IWindowBreakpointRangeTypeProvider _windowBreakpointRangeTypeProvider;
 
         public ToggleSwitch()
         {
             Loaded += ToggleSwitch_Loaded;
+            Unloaded += ToggleSwitch_Unloaded;
         }
 
         // RoutedEvents
@@ -203,12 +205,22 @@ namespace Quavilor.GaldaRio.WPF.Controls
                 return;
             }
 
-            // Subscribes on every Loaded, so a switch that is unloaded and loaded again gets
-            // another subscription.
+            // Subscribes on every Loaded and unsubscribes on Unloaded, so a switch that is loaded
+            // again keeps one subscription and the window does not keep a removed switch.
             windowBreakpointRangeTypeProvider.WindowBreakpointRangeTypeChanged += ToggleSwitch_WindowBreakpointRangeTypeChanged;
+            _windowBreakpointRangeTypeProvider = windowBreakpointRangeTypeProvider;
 
             var nearestWindowBreakpointType = WindowUtil.GetWindowBreakpointRangeType(this);
             UpdateMainToggleSwitchPadding(nearestWindowBreakpointType);
+        }
+
+        private void ToggleSwitch_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (_windowBreakpointRangeTypeProvider != null)
+            {
+                _windowBreakpointRangeTypeProvider.WindowBreakpointRangeTypeChanged -= ToggleSwitch_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = null;
+            }
         }
 
         private void ToggleSwitch_WindowBreakpointRangeTypeChanged(object sender, WindowBreackpointRangeTypeChangedEventArgs e)

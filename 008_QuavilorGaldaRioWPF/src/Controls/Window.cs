@@ -105,7 +105,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
             // Records the starting range without raising the event; only later size changes
             // notify.
-            _curWindowBreakpointRangeType = WindowUtil.GetWindowBreakpointRangeType(Width);
+            _curWindowBreakpointRangeType = WindowUtil.GetWindowBreakpointRangeType(ActualWidth);
         }
 
         private void Window_StateChanged(object sender, EventArgs e)

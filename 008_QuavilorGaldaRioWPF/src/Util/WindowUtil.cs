@@ -49,18 +49,23 @@ namespace Quavilor.GaldaRio.WPF.Util
             try
             {
                 // WMI query: the first BuildNumber that parses as an integer is returned. A result
-                // of 0 means unknown and counts as older than 22000.
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_OperatingSystem");
-                foreach (ManagementObject managementObject in searcher.Get())
+                // of 0 means unknown and counts as older than 22000. The searcher, its results and
+                // each object are released when done.
+                using ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_OperatingSystem");
+                using ManagementObjectCollection managementObjects = searcher.Get();
+                foreach (ManagementObject managementObject in managementObjects)
                 {
-                    foreach (PropertyData propertyData in managementObject.Properties)
+                    using (managementObject)
                     {
-                        // Property names are compared case-insensitively.
-                        if (propertyData.Name.ToLower() == "buildnumber")
+                        foreach (PropertyData propertyData in managementObject.Properties)
                         {
-                            if (propertyData.Value is string strVersion && int.TryParse(strVersion, out var version))
+                            // Property names are compared case-insensitively.
+                            if (propertyData.Name.ToLower() == "buildnumber")
                             {
-                                return version;
+                                if (propertyData.Value is string strVersion && int.TryParse(strVersion, out var version))
+                                {
+                                    return version;
+                                }
                             }
                         }
                     }
@@ -83,7 +88,7 @@ namespace Quavilor.GaldaRio.WPF.Util
             {
                 // Window.GetWindow returns null for an element not hosted in a window, and the
                 // resulting exception is rethrown to the caller.
-                return GetWindowBreakpointRangeType(System.Windows.Window.GetWindow(uIElement).Width);
+                return GetWindowBreakpointRangeType(System.Windows.Window.GetWindow(uIElement).ActualWidth);
             }
             catch (Exception)
             {
