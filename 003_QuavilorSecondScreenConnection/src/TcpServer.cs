@@ -62,7 +62,9 @@ namespace Quavilor.SecondScreen.Connection
             }
             catch (Exception e)
             {
+                // A bind failure, such as a port in use, is logged and passed on to the caller.
                 Log.Write("Exception : " + e.Message);
+                throw;
             }
         }
 
@@ -96,9 +98,10 @@ namespace Quavilor.SecondScreen.Connection
         private void Listener_ConnectionReceived(StreamSocketListener sender, StreamSocketListenerConnectionReceivedEventArgs args)
         {
             Log.Write("(+) RemoteAddress = " + Log.MaskString(args.Socket.Information.RemoteAddress.ToString()));
-            // A second incoming connection while one is active is ignored and left open.
+            // A second incoming connection while one is active is refused: its socket is closed.
             if (Socket != null)
             {
+                args.Socket.Dispose();
                 return;
             }
 
