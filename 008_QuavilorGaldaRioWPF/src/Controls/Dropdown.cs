@@ -324,9 +324,6 @@ namespace Quavilor.GaldaRio.WPF.Controls
             Storyboard.SetTarget(popupGridOpacityAnimation, dropdownPopupGrid);
             Storyboard.SetTargetProperty(popupGridOpacityAnimation, new PropertyPath("(Grid.Opacity)"));
 
-            // Must be set before Begin, because setting IsDropDownOpen raises the opened and
-            // closed events again while the animation is in progress.
-            _isClosingAnimationRunning = true;
             storyboard.Begin();
         }
 
@@ -588,8 +585,9 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
                 if (ShouldAnimate())
                 {
-                    // Set before the reopen below, which raises DropDownOpened at once; that handler
-                    // then returns early instead of replaying the open.
+                    // Set before the reopen below and before the animation begins, because setting
+                    // IsDropDownOpen raises the opened and closed events again at once and while
+                    // the animation is in progress; those handlers then return early.
                     _isClosingAnimationRunning = true;
 
                     // Prevent the popup from closing.

@@ -81,7 +81,6 @@ namespace Quavilor.GaldaRio.WPF.Controls
         {
             base.OnApplyTemplate();
 
-            AttachWindowBreakpointRangeTypeChangedEventHandler();
             AttachScrollViewerEventHandler();
 
             _verticalScrollBar = Template.FindName("PART_VerticalScrollBar", this) as ScrollBar;
@@ -98,12 +97,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
         private void AttachWindowBreakpointRangeTypeChangedEventHandler()
         {
             // If the window is not yet known, or does not provide breakpoint changes, the bar
-            // width is set only at load and on spacing changes.
-            // Attached from the template and again on each load, so an earlier subscription is
-            // removed first.
+            // width is set only at load and on spacing changes. Attached on each load and removed
+            // on Unloaded.
             if (Window.GetWindow(this) is IWindowBreakpointRangeTypeProvider wind)
             {
-                wind.WindowBreakpointRangeTypeChanged -= Window_WindowBreakpointRangeTypeChanged;
                 wind.WindowBreakpointRangeTypeChanged += Window_WindowBreakpointRangeTypeChanged;
                 _windowBreakpointRangeTypeProvider = wind;
             }
