@@ -133,9 +133,8 @@ namespace Quavilor.SecondScreen.AppService
 		public async Task ConnectAppServiceAsync()
 		{
 			Log.Write("In");
-			DateTime Time = DateTime.Now;
-			TimeSpan GAPTime = TimeSpan.FromTicks(Time.Ticks) - PreviousConnectingTime;
-			if (GAPTime < TimeSpan.FromSeconds(1) && GAPTime > TimeSpan.Zero)
+			TimeSpan gapTime = TimeSpan.FromTicks(DateTime.Now.Ticks) - PreviousConnectingTime;
+			if (gapTime < TimeSpan.FromSeconds(1) && gapTime > TimeSpan.Zero)
 			{
 				Log.Write("Skip connection");
 				return;
@@ -217,7 +216,7 @@ namespace Quavilor.SecondScreen.AppService
 
             if (appServiceConnection != null)
             {
-                using (var cts = new System.Threading.CancellationTokenSource(2000))
+                using (var cts = new CancellationTokenSource(2000))
                 {
                     response = await appServiceConnection.SendMessageAsync(requestMessage).AsTask(cts.Token);
                 }

@@ -65,8 +65,7 @@ namespace Quavilor.SecondScreen.AppService
             this.MethodName = message.LastOrDefault(x => x.Key.Equals(MethodNameKey)).Value as string;
             foreach (object instance in instances)
             {
-                Type tInstance = instance.GetType();
-                methodInfo = FindInvocableMethod(tInstance, MethodName);
+                methodInfo = FindInvocableMethod(instance.GetType(), MethodName);
                 if (methodInfo != null)
                 {
                     this.selectedInstance = instance;
@@ -133,8 +132,7 @@ namespace Quavilor.SecondScreen.AppService
                 {
                     for (int i = 0; i < parameters.Length; i++)
                     {
-                        object param = parameters[i];
-                        returnValue.Add(ParameterKeyPrefix + i.ToString(), param);
+                        returnValue.Add(ParameterKeyPrefix + i.ToString(), parameters[i]);
                     }
                 }
             }
@@ -248,8 +246,7 @@ namespace Quavilor.SecondScreen.AppService
 
                     for (int i = 0; i < parameterInfos.Length; i++)
                     {
-                        object param = message.FirstOrDefault(x => x.Key.Equals(ParameterKeyPrefix + i.ToString())).Value;
-                        Parameters[i] = param;
+                        Parameters[i] = message.FirstOrDefault(x => x.Key.Equals(ParameterKeyPrefix + i.ToString())).Value;
                     }
                 }
             }
