@@ -1,7 +1,6 @@
 using Quavilor.SecondScreen.Diagnostics;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.ApplicationModel.AppService;
