@@ -1,6 +1,5 @@
 using Quavilor.SecondScreen.Diagnostics;
 using System;
-using System.Collections.Generic;
 using Windows.Storage;
 
 namespace Quavilor.SecondScreen.Settings

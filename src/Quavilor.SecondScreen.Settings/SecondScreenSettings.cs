@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Quavilor.SecondScreen.Diagnostics;
 using Quavilor.SecondScreen.Data;
-using Quavilor.SecondScreen.Settings;
 using Windows.Storage;
-using System.Runtime.Serialization.Json;
 
 namespace Quavilor.SecondScreen.Settings
 {

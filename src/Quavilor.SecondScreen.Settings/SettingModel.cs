@@ -1,8 +1,4 @@
-using System.Security.Cryptography.X509Certificates;
 using System.Runtime.Serialization;
-using Quavilor.SecondScreen.Data;
-using Quavilor.SecondScreen.Diagnostics;
-using Windows.Storage;
 
 namespace Quavilor.SecondScreen.Settings
 {
