@@ -158,8 +158,7 @@ namespace Quavilor.SecondScreen.Settings
             {
                 if (value != null)
                 {
-                    string info = JsonDataSerializer.Serialize<List<string>>(value);
-                    LocalSettings.SetLocalSettings("ConnectedDeviceIds", info);
+                    LocalSettings.SetLocalSettings("ConnectedDeviceIds", JsonDataSerializer.Serialize<List<string>>(value));
                 }
                 else
                 {
@@ -194,8 +193,7 @@ namespace Quavilor.SecondScreen.Settings
             {
                 if (value != null)
                 {
-                    string info = JsonDataSerializer.Serialize<List<string>>(value);
-                    LocalSettings.SetLocalSettings("DefaultSettingsSetDeviceIds", info);
+                    LocalSettings.SetLocalSettings("DefaultSettingsSetDeviceIds", JsonDataSerializer.Serialize<List<string>>(value));
                 }
                 else
                 {
@@ -431,8 +429,7 @@ namespace Quavilor.SecondScreen.Settings
             {
                 if (value != null)
                 {
-                    string info = JsonDataSerializer.Serialize<List<GalaxyTabDevice>>(value);
-                    LocalSettings.SetLocalSettings("GalaxyTabDevices", info);
+                    LocalSettings.SetLocalSettings("GalaxyTabDevices", JsonDataSerializer.Serialize<List<GalaxyTabDevice>>(value));
                 }
                 else
                 {
@@ -466,8 +463,7 @@ namespace Quavilor.SecondScreen.Settings
             {
                 if (value != null)
                 {
-                    string info = JsonDataSerializer.Serialize<List<PairedDevice>>(value);
-                    LocalSettings.SetLocalSettings("PairedDevices", info);
+                    LocalSettings.SetLocalSettings("PairedDevices", JsonDataSerializer.Serialize<List<PairedDevice>>(value));
                 }
                 else
                 {
