@@ -157,13 +157,13 @@ namespace Quavilor.SecondScreen.Connection.Protocol
 				case ScreenSaverBody.ScreenSaverKey:
 					SetScreenSaverBody(bodyArr[1]);
 					break;
-				case "Rotation":
+				case RotationBody.RotationKey:
 					SetRotationBody(bodyArr[1]);
 					break;
-				case "MCC":
+				case MccBody.MccKey:
 					SetMccBody(bodyArr[1]);
 					break;
-				case "Playback-Status":
+				case PlaybackStatusBody.PlaybackStatusKey:
 					SetPlaybackStatus(bodyArr[1]);
 					break;
 				default:

@@ -20,10 +20,7 @@ namespace Quavilor.SecondScreen.Connection.Protocol
 		/// </summary>
 		public override string ToString()
 		{
-			string key = ScreenSaverBody.ScreenSaverKey;
-			string value = System.Enum.GetName(typeof(ScreenSaverState), State);
-
-			return RtspFormat.GetBody(key, value);
+			return RtspFormat.GetBody(ScreenSaverKey, System.Enum.GetName(typeof(ScreenSaverState), State));
 		}
 	}
 }

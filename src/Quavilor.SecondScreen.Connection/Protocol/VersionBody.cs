@@ -29,10 +29,7 @@ namespace Quavilor.SecondScreen.Connection.Protocol
 		/// <returns>String message</returns>
 		public override string ToString()
 		{
-			string key = VersionBody.VersionKey;
-			string value = Version;
-
-			return RtspFormat.GetBody(key, value);
+			return RtspFormat.GetBody(VersionKey, Version);
 		}
 	}
 }

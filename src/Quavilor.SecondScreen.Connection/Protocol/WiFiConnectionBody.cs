@@ -21,10 +21,7 @@ namespace Quavilor.SecondScreen.Connection.Protocol
 		/// </summary>
 		public override string ToString()
 		{
-			string key = WiFiConnectionBody.WiFiConnectionKey;
-			string value = Enum.GetName(typeof(WiFiConnectionState), State);
-
-			return RtspFormat.GetBody(key, value);
+			return RtspFormat.GetBody(WiFiConnectionKey, Enum.GetName(typeof(WiFiConnectionState), State));
 		}
 	}
 }
