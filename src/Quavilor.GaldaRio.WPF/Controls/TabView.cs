@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
-using System.Windows.Markup;
 using System.Windows.Media.Animation;
-using System.Windows.Controls;
 using System.Windows.Input;
 
 using Quavilor.GaldaRio.WPF.Controls.ScrollViewerPrimitives;

@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using System.Text;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Quavilor.GaldaRio.WPF.Controls.Enums;
 
 namespace Quavilor.GaldaRio.WPF.Controls
 {
