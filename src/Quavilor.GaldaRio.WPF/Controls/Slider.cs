@@ -340,7 +340,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
             {
                 // Non-repeat storyboards target named parts of the template and stay controllable
                 // so Remove(this) can stop them.
-                storyboard.Begin(this, (FrameworkTemplate)Template, true);
+                storyboard.Begin(this, Template, true);
             }
         }
 

@@ -49,7 +49,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
         /// <param name="duration">The display duration</param>
         public void ShowToast(string message, ToastDuration duration)
         {
-            ShowToast(message, duration, (UIElement)Application.Current.MainWindow);
+            ShowToast(message, duration, Application.Current.MainWindow);
         }
 
         /// <summary>
