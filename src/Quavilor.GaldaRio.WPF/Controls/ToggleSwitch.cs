@@ -49,7 +49,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
                     DependencyProperty.Register("IsContainerSelected", typeof(bool), typeof(ToggleSwitch),
                          new PropertyMetadata(default(bool)));
 
-        public static readonly DependencyProperty MainToggleSwitchLeftPaddingPaddingProperty =
+        public static readonly DependencyProperty MainToggleSwitchLeftPaddingProperty =
             DependencyProperty.Register("MainToggleSwitchLeftPadding", typeof(Thickness), typeof(ToggleSwitch),
                 new PropertyMetadata(new Thickness(24, 0, 0, 0)));
 
@@ -115,8 +115,8 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         internal Thickness MainToggleSwitchLeftPadding
         {
-            get { return (Thickness)GetValue(MainToggleSwitchLeftPaddingPaddingProperty); }
-            set { SetValue(MainToggleSwitchLeftPaddingPaddingProperty, value); }
+            get { return (Thickness)GetValue(MainToggleSwitchLeftPaddingProperty); }
+            set { SetValue(MainToggleSwitchLeftPaddingProperty, value); }
         }
 
         internal Thickness MainToggleSwitchRightPadding
