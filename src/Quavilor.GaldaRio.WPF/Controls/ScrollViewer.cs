@@ -99,10 +99,10 @@ namespace Quavilor.GaldaRio.WPF.Controls
             // If the window is not yet known, or does not provide breakpoint changes, the bar
             // width is set only at load and on spacing changes. Attached on each load and removed
             // on Unloaded.
-            if (Window.GetWindow(this) is IWindowBreakpointRangeTypeProvider wind)
+            if (Window.GetWindow(this) is IWindowBreakpointRangeTypeProvider provider)
             {
-                wind.WindowBreakpointRangeTypeChanged += Window_WindowBreakpointRangeTypeChanged;
-                _windowBreakpointRangeTypeProvider = wind;
+                provider.WindowBreakpointRangeTypeChanged += Window_WindowBreakpointRangeTypeChanged;
+                _windowBreakpointRangeTypeProvider = provider;
             }
         }
 

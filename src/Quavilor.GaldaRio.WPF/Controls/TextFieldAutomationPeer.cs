@@ -52,18 +52,18 @@ namespace Quavilor.GaldaRio.WPF.Controls
             }
 
             // Append header
-            string stt = tf.Header;
-            if (!string.IsNullOrEmpty(stt))
+            string part = tf.Header;
+            if (!string.IsNullOrEmpty(part))
             {
-                sb.Append(stt);
+                sb.Append(part);
                 sb.Append(delimiter);
             }
 
             // Append text
-            stt = tf.Text;
-            if (!string.IsNullOrEmpty(stt))
+            part = tf.Text;
+            if (!string.IsNullOrEmpty(part))
             {
-                sb.Append(stt);
+                sb.Append(part);
                 // Each part ends with the comma delimiter, so a field with header "Name" and text
                 // "Ann" gives "Name,Ann,".
                 sb.Append(delimiter);
@@ -71,7 +71,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
                 string selected = tf.SelectedText;
                 // The "selected" cue is added only when the selection covers the whole text; a
                 // partial selection adds nothing.
-                if (string.Equals(stt, selected) && stt.Length == selected.Length)
+                if (string.Equals(part, selected) && part.Length == selected.Length)
                 {
                     sb.Append(LangResources.Resource.IDS_ACCS_OPT_SELECTED_TTS);
                 }
@@ -79,8 +79,8 @@ namespace Quavilor.GaldaRio.WPF.Controls
             else
             {
                 // Append Hint/Placeholder
-                stt = tf.PlaceholderText;
-                if (!string.IsNullOrEmpty(stt))
+                part = tf.PlaceholderText;
+                if (!string.IsNullOrEmpty(part))
                 {
                     sb.Append(tf.PlaceholderText);
                     sb.Append(delimiter);
