@@ -210,8 +210,7 @@ namespace Quavilor.GaldaRio.WPF.Controls
             windowBreakpointRangeTypeProvider.WindowBreakpointRangeTypeChanged += ToggleSwitch_WindowBreakpointRangeTypeChanged;
             _windowBreakpointRangeTypeProvider = windowBreakpointRangeTypeProvider;
 
-            var nearestWindowBreakpointType = WindowUtil.GetWindowBreakpointRangeType(this);
-            UpdateMainToggleSwitchPadding(nearestWindowBreakpointType);
+            UpdateMainToggleSwitchPadding(WindowUtil.GetWindowBreakpointRangeType(this));
         }
 
         private void ToggleSwitch_Unloaded(object sender, RoutedEventArgs e)
