@@ -52,7 +52,7 @@ namespace Quavilor.SecondScreen.Wallpaper {
         // running.
         if ((wallpaperSettingsChanged == null) || (wallpaperSettingsChanged?.GetInvocationList().Length == 0)) {
           StopWallpaperRegistryWatcher();
-          StoptWallpaperFileWatcher();
+          StopWallpaperFileWatcher();
         }
       }
     }
@@ -88,8 +88,7 @@ namespace Quavilor.SecondScreen.Wallpaper {
         }
 
         // A value that is not a DWORD throws here and leaves Type unchanged.
-        var intvalue = (int)value;
-        Type = (WallpaperType)intvalue;
+        Type = (WallpaperType)(int)value;
         Log.Write("Type = " + Type.ToString());
       } catch (Exception e) {
         Log.Write("Exception : " + e.Message);
@@ -157,16 +156,16 @@ namespace Quavilor.SecondScreen.Wallpaper {
     void UpdateWallpaperFiles() {
       Log.Write("(+)");
       try {
-        var enums = Directory.GetFiles(WallpaperFolderPath);
+        var filePaths = Directory.GetFiles(WallpaperFolderPath);
 
-        foreach (var name in enums) {
+        foreach (var name in filePaths) {
           Log.Write("Name = " + name);
         }
 
         // The list is cleared only after the folder listing succeeds, so a failed listing keeps
         // the previous entries.
         WallpaperFiles.Clear();
-        var defaultWallpaper = enums.FirstOrDefault((x) => (x.Contains("TranscodedWallpaper")));
+        var defaultWallpaper = filePaths.FirstOrDefault((x) => (x.Contains("TranscodedWallpaper")));
         if (defaultWallpaper != null) {
           Log.Write("defaultWallpaper = " + defaultWallpaper);          
           WallpaperFiles.Add(new WallpaperFile(defaultWallpaper, string.Empty));
@@ -190,7 +189,7 @@ namespace Quavilor.SecondScreen.Wallpaper {
             var indexString = regName.Replace(WallpaperRegistryNamePrefix, "");
             // The numeric suffix after the prefix is matched against file names, so
             // "TranscodedImageCache_1" pairs with the first file whose name contains "1".
-            var filePath = enums.FirstOrDefault((x) => x.Contains(indexString));
+            var filePath = filePaths.FirstOrDefault((x) => x.Contains(indexString));
             Log.Write("filePath = " + filePath);
             if (string.IsNullOrEmpty(filePath)) {
               continue;
@@ -299,7 +298,7 @@ namespace Quavilor.SecondScreen.Wallpaper {
     void StartWallpaperFileWatcher() {
       Log.Write("(+)");
       try {
-        StoptWallpaperFileWatcher();
+        StopWallpaperFileWatcher();
         fileWatcher = new FileSystemWatcher();
         fileWatcher.Path = WallpaperFolderPath;
         fileWatcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite;
@@ -334,7 +333,7 @@ namespace Quavilor.SecondScreen.Wallpaper {
         }
       }
     }
-    private void StoptWallpaperFileWatcher() {
+    private void StopWallpaperFileWatcher() {
       Log.Write("(+)");
       try {
         if (fileWatcher == null) {
