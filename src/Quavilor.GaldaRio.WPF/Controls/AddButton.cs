@@ -1,6 +1,3 @@
-using System.Windows.Controls;
-using System.Windows;
-
 namespace Quavilor.GaldaRio.WPF.Controls
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using System;
 using Quavilor.GaldaRio.WPF.AppTheme;
 using Quavilor.GaldaRio.WPF.AttachedProperties;
 using Quavilor.GaldaRio.WPF.Controls.Enums;

@@ -2,7 +2,6 @@ using Quavilor.GaldaRio.WPF.AppTheme;
 using Quavilor.GaldaRio.WPF.AttachedProperties;
 using Quavilor.GaldaRio.WPF.Controls.Enums;
 using Quavilor.GaldaRio.WPF.Interfaces;
-using Quavilor.GaldaRio.WPF.LangResources;
 using Quavilor.GaldaRio.WPF.Util;
 using Quavilor.GaldaRio.WPF.WeakEvent;
 using System.Windows;

@@ -1,4 +1,3 @@
-using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls.Primitives;
 using Acc = Quavilor.GaldaRio.WPF.LangResources;

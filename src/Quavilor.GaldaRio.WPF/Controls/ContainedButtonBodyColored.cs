@@ -1,5 +1,4 @@
 using System.Windows;
-using Quavilor.GaldaRio.WPF.AttachedProperties;
 
 namespace Quavilor.GaldaRio.WPF.Controls
 {
