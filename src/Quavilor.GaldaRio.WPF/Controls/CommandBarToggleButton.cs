@@ -121,12 +121,12 @@ namespace Quavilor.GaldaRio.WPF.Controls
         public static void LabelPropertyChangedCallback(DependencyObject obj,
            DependencyPropertyChangedEventArgs args)
         {
-            if (!(obj is CommandBarToggleButton commandBarRadioButton))
+            if (!(obj is CommandBarToggleButton commandBarToggleButton))
             {
                 return;
             }
 
-            commandBarRadioButton.OnLabelChanged();
+            commandBarToggleButton.OnLabelChanged();
         }
 
         /// <summary>
