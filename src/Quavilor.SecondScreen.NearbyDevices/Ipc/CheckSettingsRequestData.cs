@@ -1,5 +1,3 @@
-using Quavilor.SecondScreen.Data;
-
 namespace Quavilor.SecondScreen.NearbyDevices.Ipc
 {
     /// <summary>

@@ -27,27 +27,27 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
 
         public ConnectDisconnectRequestData(string data)
         {
-            ConnectDisconnectRequestData connectDisconnectRequestDatum = null;
+            ConnectDisconnectRequestData connectDisconnectRequestData = null;
             // A deserialization failure is swallowed and leaves DeviceId null and DisplayType 0,
             // unlike the connect request which keeps the raw string.
             try
             {
-                connectDisconnectRequestDatum = JsonDataSerializer.Deserialize<ConnectDisconnectRequestData>(data);
+                connectDisconnectRequestData = JsonDataSerializer.Deserialize<ConnectDisconnectRequestData>(data);
             }
             catch
             {
                 Log.Write("Not json format");
             }
 
-            if (connectDisconnectRequestDatum == null)
+            if (connectDisconnectRequestData == null)
             {
                 return;
             }
 
             // Only a masked form of the device identifier is logged.
-            Log.Write(string.Concat("DeviceId = ", Log.MaskString(connectDisconnectRequestDatum.DeviceId)));
-            this.DeviceId = connectDisconnectRequestDatum.DeviceId;
-            this.DisplayType = connectDisconnectRequestDatum.DisplayType;
+            Log.Write("DeviceId = " + Log.MaskString(connectDisconnectRequestData.DeviceId));
+            this.DeviceId = connectDisconnectRequestData.DeviceId;
+            this.DisplayType = connectDisconnectRequestData.DisplayType;
         }
     }
 }

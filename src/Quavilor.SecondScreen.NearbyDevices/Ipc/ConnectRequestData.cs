@@ -26,10 +26,10 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
 
         public ConnectRequestData(string data)
         {
-            ConnectRequestData connectRequestDatum = null;
+            ConnectRequestData connectRequestData = null;
             try
             {
-                connectRequestDatum = JsonDataSerializer.Deserialize<ConnectRequestData>(data);
+                connectRequestData = JsonDataSerializer.Deserialize<ConnectRequestData>(data);
             }
             catch
             {
@@ -41,14 +41,14 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
 
             // Reached with a null result after the fallback, so the raw identifier set in the
             // catch is kept.
-            if (connectRequestDatum == null)
+            if (connectRequestData == null)
             {
                 return;
             }
 
-            Log.Write(string.Concat("DeviceId = ", Log.MaskString(connectRequestDatum.DeviceId)));
-            this.DeviceId = connectRequestDatum.DeviceId;
-            this.DisplayType = connectRequestDatum.DisplayType;
+            Log.Write("DeviceId = " + Log.MaskString(connectRequestData.DeviceId));
+            this.DeviceId = connectRequestData.DeviceId;
+            this.DisplayType = connectRequestData.DisplayType;
         }
     }
 }

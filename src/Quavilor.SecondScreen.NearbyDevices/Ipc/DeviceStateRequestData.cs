@@ -19,10 +19,10 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
 
         public DeviceStateRequestData(string data)
         {
-            DeviceStateRequestData deviceStateRequestDatum = null;
+            DeviceStateRequestData deviceStateRequestData = null;
             try
             {
-                deviceStateRequestDatum = JsonDataSerializer.Deserialize<DeviceStateRequestData>(data);
+                deviceStateRequestData = JsonDataSerializer.Deserialize<DeviceStateRequestData>(data);
             }
             catch
             {
@@ -33,13 +33,13 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
 
             // Null here means the fallback ran or the input deserialized to null; either way the
             // current DeviceId stands.
-            if (deviceStateRequestDatum == null)
+            if (deviceStateRequestData == null)
             {
                 return;
             }
 
-            Log.Write(string.Concat("DeviceId = ", Log.MaskString(deviceStateRequestDatum.DeviceId)));
-            this.DeviceId = deviceStateRequestDatum.DeviceId;
+            Log.Write("DeviceId = " + Log.MaskString(deviceStateRequestData.DeviceId));
+            this.DeviceId = deviceStateRequestData.DeviceId;
         }
     }
 }

@@ -19,10 +19,10 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
 
         public DisconnectRequestData(string data)
         {
-            DisconnectRequestData disconnectRequestDatum = null;
+            DisconnectRequestData disconnectRequestData = null;
             try
             {
-                disconnectRequestDatum = JsonDataSerializer.Deserialize<DisconnectRequestData>(data);
+                disconnectRequestData = JsonDataSerializer.Deserialize<DisconnectRequestData>(data);
             }
             catch
             {
@@ -32,13 +32,13 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
             }
 
             // Returns keeping any identifier set by the fallback.
-            if (disconnectRequestDatum == null)
+            if (disconnectRequestData == null)
             {
                 return;
             }
 
-            Log.Write(string.Concat("DeviceId = ", Log.MaskString(disconnectRequestDatum.DeviceId)));
-            this.DeviceId = disconnectRequestDatum.DeviceId;
+            Log.Write("DeviceId = " + Log.MaskString(disconnectRequestData.DeviceId));
+            this.DeviceId = disconnectRequestData.DeviceId;
         }
     }
 }

@@ -24,12 +24,11 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
             try
             {
                 // Builds Major.Minor.Build.Revision, for example 2.1.30.0.
-                string[] major = new string[] { Package.Current.Id.Version.Major.ToString(), ".", Package.Current.Id.Version.Minor.ToString(), ".", Package.Current.Id.Version.Build.ToString(), ".", Package.Current.Id.Version.Revision.ToString() };
-                this.Version = string.Concat(major);
+                this.Version = Package.Current.Id.Version.Major + "." + Package.Current.Id.Version.Minor + "." + Package.Current.Id.Version.Build + "." + Package.Current.Id.Version.Revision;
             }
             catch (System.Exception exception)
             {
-                Log.Write(string.Concat("Exception : ", exception.Message));
+                Log.Write("Exception : " + exception.Message);
             }
         }
 

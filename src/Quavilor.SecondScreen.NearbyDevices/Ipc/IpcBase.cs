@@ -43,14 +43,14 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
             {
                 // The direct casts need the values boxed as integers, matching ToValueSet; a
                 // missing key or other type throws and leaves later fields unset.
-                this.AppId = (IpcAppId)valueSet["APP_ID"];
-                this.Type = (IpcType)valueSet["IPC_TYPE"];
+                this.AppId = (IpcAppId)valueSet[IpcKey.APP_ID];
+                this.Type = (IpcType)valueSet[IpcKey.IPC_TYPE];
                 // A non-string IPC_DATA becomes null rather than failing.
-                this.Data = valueSet["IPC_DATA"] as string;
+                this.Data = valueSet[IpcKey.IPC_DATA] as string;
             }
             catch (System.Exception exception)
             {
-                Log.Write(string.Concat("Exception : ", exception.Message));
+                Log.Write("Exception : " + exception.Message);
             }
         }
 

@@ -15,12 +15,12 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
         /// </summary>
         public RegisterListenerRequestData(string data)
         {
-            Log.Write(string.Concat("data = ", data));
+            Log.Write("data = " + data);
             // Unparseable input yields 0, which is Stop.
             int.TryParse(data, out int registerListenerAction);
             // Out-of-range numbers are cast without checking.
             this.Action = (RegisterListenerAction)registerListenerAction;
-            Log.Write(string.Concat("Action = ", this.Action.ToString()));
+            Log.Write("Action = " + this.Action.ToString());
         }
     }
 }

@@ -38,10 +38,10 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
 
         public SettingsRequestData(string data)
         {
-            SettingsRequestData settingsRequestDatum = null;
+            SettingsRequestData settingsRequestData = null;
             try
             {
-                settingsRequestDatum = JsonDataSerializer.Deserialize<SettingsRequestData>(data);
+                settingsRequestData = JsonDataSerializer.Deserialize<SettingsRequestData>(data);
             }
             catch
             {
@@ -51,15 +51,15 @@ namespace Quavilor.SecondScreen.NearbyDevices.Ipc
                 this.Action = (SettingsAction)settingsAction;
             }
 
-            if (settingsRequestDatum == null)
+            if (settingsRequestData == null)
             {
                 return;
             }
 
-            this.DeviceId = settingsRequestDatum.DeviceId;
-            this.IsOn = settingsRequestDatum.IsOn;
+            this.DeviceId = settingsRequestData.DeviceId;
+            this.IsOn = settingsRequestData.IsOn;
             // IsOn doubles as the action, so 1 gives ON and 0 gives OFF.
-            this.Action = (SettingsAction)settingsRequestDatum.IsOn;
+            this.Action = (SettingsAction)settingsRequestData.IsOn;
         }
     }
 }
