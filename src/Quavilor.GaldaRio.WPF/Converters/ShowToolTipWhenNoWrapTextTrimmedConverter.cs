@@ -1,7 +1,6 @@
 using Quavilor.GaldaRio.WPF.Controls;
 using Quavilor.GaldaRio.WPF.Util;
 using System;
-using System.Globalization;
 
 namespace Quavilor.GaldaRio.WPF.Converters
 {

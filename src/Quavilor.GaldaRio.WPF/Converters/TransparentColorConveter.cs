@@ -1,4 +1,3 @@
-using Quavilor.GaldaRio.WPF.AppTheme;
 using System;
 using System.Windows;
 

@@ -1,6 +1,5 @@
 using Quavilor.GaldaRio.WPF.WeakEvent;
 using System;
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Interop;
 using Quavilor.GaldaRio.WPF.Util.Win32.EventArgs;
 
 namespace Quavilor.GaldaRio.WPF.Util.Win32

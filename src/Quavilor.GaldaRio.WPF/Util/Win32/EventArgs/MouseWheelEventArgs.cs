@@ -1,5 +1,3 @@
-using System;
-
 namespace Quavilor.GaldaRio.WPF.Util.Win32.EventArgs
 {
     internal class MouseWheelEventArgs
