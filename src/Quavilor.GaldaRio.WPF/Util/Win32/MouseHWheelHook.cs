@@ -48,7 +48,7 @@ namespace Quavilor.GaldaRio.WPF.Util.Win32
             try
             {
                 //수평 휠 메시지가 아닌 경우
-                if (msg != Win32Messages.WM_MOUSEHWHELL) { return IntPtr.Zero; }
+                if (msg != Win32Messages.WM_MOUSEHWHEEL) { return IntPtr.Zero; }
 
                 //타겟 요소가 Visible이 아닌 경우
                 if (!_target.IsVisible) { return IntPtr.Zero; }

@@ -43,7 +43,7 @@ namespace Quavilor.GaldaRio.WPF.Util.Win32
         /// These are readonly fields, not constants, so they cannot be used as case labels in a
         /// switch.
         /// </summary>
-        public static readonly int WM_MOUSEHWHELL = 0x20E;
+        public static readonly int WM_MOUSEHWHEEL = 0x20E;
         public static readonly int WM_GETMINMAXINFO = 0x0024;
         public static readonly int WM_SETTINGCHANGE = 0x001A;
         public static readonly int WM_NCHITTEST = 0x0084;
