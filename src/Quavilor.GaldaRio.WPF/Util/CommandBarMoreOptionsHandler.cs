@@ -194,7 +194,7 @@ namespace Quavilor.GaldaRio.WPF.Util
         private List<ICommandBarButtonBase> AddCommandBarButtonsToMoreOptions()
         {
             var toAddCommandBarButtons = new List<ICommandBarButtonBase>();
-            var accumulatedWidths = new SortedDictionary<int, ICommandBarButtonBase>(); // key: reversed position, value: CommandBarButtonBase
+            var buttonsByReversedPosition = new SortedDictionary<int, ICommandBarButtonBase>(); // key: reversed position, value: CommandBarButtonBase
 
             var orderedCommandBarButtons = GetCommandBarButtonsToAddMoreOptions();
 
@@ -205,13 +205,13 @@ namespace Quavilor.GaldaRio.WPF.Util
                     // The buttons are keyed by their position counted from the end of the list,
                     // so the last declared button comes first.
                     var index = orderedCommandBarButtons.Count - orderedCommandBarButtons.IndexOf(commandBarButton) - 1;
-                    accumulatedWidths[index] = commandBarButton;
+                    buttonsByReversedPosition[index] = commandBarButton;
                 }
             }
 
             // Example: the overflow list [A, B, C] gets keys A=2, B=1, C=0, so the result is [C,
             // B, A].
-            foreach (var keyValuePair in accumulatedWidths)
+            foreach (var keyValuePair in buttonsByReversedPosition)
             {
                 toAddCommandBarButtons.Add(keyValuePair.Value);
             }
