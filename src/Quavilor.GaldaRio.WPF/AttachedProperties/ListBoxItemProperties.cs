@@ -55,12 +55,12 @@ namespace Quavilor.GaldaRio.WPF.AttachedProperties
             }
 
             // NewValue is a boxed bool, so its text parses back to the same value.
-            if (!bool.TryParse(args.NewValue.ToString(), out bool isChecked))
+            if (!bool.TryParse(args.NewValue.ToString(), out bool isEnabled))
             {
                 return;
             }
 
-            if (isChecked)
+            if (isEnabled)
             {
                 element.MouseDown += SourceElement_Pressed;
                 element.TouchDown += SourceElement_Pressed;
