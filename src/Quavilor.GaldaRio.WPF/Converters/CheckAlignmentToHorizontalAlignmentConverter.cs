@@ -14,12 +14,12 @@ namespace Quavilor.GaldaRio.WPF.Converters
         {
             if (value is CheckAlignment)
             {
-                CheckAlignment at = (CheckAlignment)value;
-                if (at is CheckAlignment.Left)
+                CheckAlignment alignment = (CheckAlignment)value;
+                if (alignment is CheckAlignment.Left)
                 {
                     return HorizontalAlignment.Left;
                 }
-                else if (at is CheckAlignment.Right)
+                else if (alignment is CheckAlignment.Right)
                 {
                     return HorizontalAlignment.Right;
                 }
