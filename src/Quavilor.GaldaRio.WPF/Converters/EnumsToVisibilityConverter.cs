@@ -38,7 +38,7 @@ namespace Quavilor.GaldaRio.WPF.Converters
                 // matches any entry. Entries are not trimmed, so "A, B" makes " B" fail to parse.
                 foreach (string item in parameter.ToString().Split(','))
                 {
-                    string parameterEnum = Enum.Parse(enumType, item.ToString()).ToString();
+                    string parameterEnum = Enum.Parse(enumType, item).ToString();
                     if (valueEnum.Equals(parameterEnum))
                     {
                         return Visibility.Visible;
