@@ -4,7 +4,6 @@ using Quavilor.GaldaRio.WPF.Util;
 using Quavilor.GaldaRio.WPF.WeakEvent;
 using System;
 using System.Windows;
-using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;

@@ -1,6 +1,5 @@
 using Quavilor.GaldaRio.WPF.Util;
 using System.Windows;
-using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 
 namespace Quavilor.GaldaRio.WPF.Controls

@@ -1,7 +1,6 @@
 using Quavilor.GaldaRio.WPF.Util;
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
 namespace Quavilor.GaldaRio.WPF.Controls

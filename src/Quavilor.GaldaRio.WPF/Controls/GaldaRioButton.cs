@@ -1,7 +1,4 @@
 #nullable enable
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 
 namespace Quavilor.GaldaRio.WPF.Controls
 {

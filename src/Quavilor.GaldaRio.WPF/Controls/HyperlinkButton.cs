@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Automation.Peers;
-using System.Windows.Controls;
 
 namespace Quavilor.GaldaRio.WPF.Controls
 {
