@@ -186,8 +186,8 @@ namespace Quavilor.GaldaRio.WPF.Controls
 
         private Dictionary<string, bool> _animations = new Dictionary<string, bool>();
 
-        private bool isInitialSwitchOnAnimation = false;
-        private bool isInitialSwitchOffAnimation = false;
+        private bool _isSwitchOnAnimationCompletedAttached = false;
+        private bool _isSwitchOffAnimationCompletedAttached = false;
 
         private Thumb _thumb;
 
@@ -390,15 +390,15 @@ namespace Quavilor.GaldaRio.WPF.Controls
             {
                 // The Completed handler is attached only on the first start, so repeated toggles
                 // do not stack handlers on the shared storyboard.
-                if (animationName == "SwitchOnAnimation" && !isInitialSwitchOnAnimation)
+                if (animationName == "SwitchOnAnimation" && !_isSwitchOnAnimationCompletedAttached)
                 {
                     storyboard.Completed += SwitchOnAnimation_Completed;
-                    isInitialSwitchOnAnimation = true;
+                    _isSwitchOnAnimationCompletedAttached = true;
                 }
-                else if (animationName == "SwitchOffAnimation" && !isInitialSwitchOffAnimation)
+                else if (animationName == "SwitchOffAnimation" && !_isSwitchOffAnimationCompletedAttached)
                 {
                     storyboard.Completed += SwitchOffAnimation_Completed;
-                    isInitialSwitchOffAnimation = true;
+                    _isSwitchOffAnimationCompletedAttached = true;
                 }
                 // The true argument makes the storyboard controllable, which
                 // storyboard.Remove(this) requires.
