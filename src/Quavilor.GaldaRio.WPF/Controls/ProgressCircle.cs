@@ -93,10 +93,10 @@ public class ProgressCircle : UserControl
     private Grid? _circleGrid;
     private Path? _outerPath;
     private PathFigure? _outerPathFigure;
-    private ArcSegment? _outerArgSegment;
+    private ArcSegment? _outerArcSegment;
     private Path? _innerPath;
     private PathFigure? _innerPathFigure;
-    private ArcSegment? _innerArgSegment;
+    private ArcSegment? _innerArcSegment;
     private EllipseGeometry? _startEllipse;
     private EllipseGeometry? _endEllipse;
 
@@ -109,10 +109,10 @@ public class ProgressCircle : UserControl
         _circleGrid = GetTemplateChild("PART_CircleGrid") as Grid;
         _outerPath = GetTemplateChild("PART_OuterPath") as Path;
         _outerPathFigure = GetTemplateChild("PART_OuterPathFigure") as PathFigure;
-        _outerArgSegment = GetTemplateChild("PART_OuterArcSegment") as ArcSegment;
+        _outerArcSegment = GetTemplateChild("PART_OuterArcSegment") as ArcSegment;
         _innerPath = GetTemplateChild("PART_InnerPath") as Path;
         _innerPathFigure = GetTemplateChild("PART_InnerPathFigure") as PathFigure;
-        _innerArgSegment = GetTemplateChild("PART_InnerArcSegment") as ArcSegment;
+        _innerArcSegment = GetTemplateChild("PART_InnerArcSegment") as ArcSegment;
         _startEllipse = GetTemplateChild("PART_StartEllipse") as EllipseGeometry;
         _endEllipse = GetTemplateChild("PART_EndEllipse") as EllipseGeometry;
     }
@@ -142,11 +142,11 @@ public class ProgressCircle : UserControl
         _outerPathFigure.IsClosed = false;
 
 
-        _outerArgSegment!.IsLargeArc = true;
+        _outerArcSegment!.IsLargeArc = true;
         // The track ends just short of its start so the arc still renders and looks closed.
-        _outerArgSegment.Point = ScaleUnitCirclePoint(center, 359.999, _radius);
-        _outerArgSegment.Size = new Size(_radius, _radius);
-        _outerArgSegment.SweepDirection = SweepDirection.Clockwise;
+        _outerArcSegment.Point = ScaleUnitCirclePoint(center, 359.999, _radius);
+        _outerArcSegment.Size = new Size(_radius, _radius);
+        _outerArcSegment.SweepDirection = SweepDirection.Clockwise;
 
 
         _innerPath!.Width = _radius * 2 + _thickness;
@@ -158,13 +158,13 @@ public class ProgressCircle : UserControl
 
         // Past 180 degrees the arc must take the long way round, otherwise WPF picks the shorter
         // arc between the same two points.
-        _innerArgSegment!.IsLargeArc = angle > 180;
-        _innerArgSegment.Point = ScaleUnitCirclePoint(center, angle, _radius);
-        _innerArgSegment.Size = new Size(_radius, _radius);
-        _innerArgSegment.SweepDirection = SweepDirection.Clockwise;
+        _innerArcSegment!.IsLargeArc = angle > 180;
+        _innerArcSegment.Point = ScaleUnitCirclePoint(center, angle, _radius);
+        _innerArcSegment.Size = new Size(_radius, _radius);
+        _innerArcSegment.SweepDirection = SweepDirection.Clockwise;
 
-        var endX = _innerArgSegment.Point.X + Math.Cos(_radian * angle);
-        var endY = _innerArgSegment.Point.Y + Math.Sin(_radian * angle);
+        var endX = _innerArcSegment.Point.X + Math.Cos(_radian * angle);
+        var endY = _innerArcSegment.Point.Y + Math.Sin(_radian * angle);
 
         _startEllipse!.Center = startPoint;
         _startEllipse.RadiusX = 0;
