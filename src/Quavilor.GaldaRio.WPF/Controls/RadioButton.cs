@@ -178,9 +178,9 @@ namespace Quavilor.GaldaRio.WPF.Controls
             UpdateValueOfIsNarrowWindow(e.WindowBreakpointRangeType);
         }
 
-        private bool SetGridOpacity(string resourceName, double opacity)
+        private bool SetGridOpacity(string gridName, double opacity)
         {
-            if (!(Template.FindName(resourceName, this) is Grid grid))
+            if (!(Template.FindName(gridName, this) is Grid grid))
             {
                 return false;
             }
