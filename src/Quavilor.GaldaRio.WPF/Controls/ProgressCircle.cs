@@ -187,8 +187,8 @@ public class ProgressCircle : UserControl
             case ProgressCircleSize.Unknown:
             {
                 // Same geometry as Small: a 24 grid with radius 10 and thickness 4.
-                _circleGrid.Width = _radiusSizeMedium;
-                _circleGrid.Height = _radiusSizeMedium;
+                _circleGrid.Width = _radiusSizeSmall * 2;
+                _circleGrid.Height = _radiusSizeSmall * 2;
                 _radius = _radiusSizeSmall - _thicknessSizeSmall / 2;
                 _thickness = _thicknessSizeSmall;
                 break;
@@ -223,8 +223,8 @@ public class ProgressCircle : UserControl
 
             case ProgressCircleSize.Small:
             {
-                _circleGrid.Width = _radiusSizeMedium;
-                _circleGrid.Height = _radiusSizeMedium;
+                _circleGrid.Width = _radiusSizeSmall * 2;
+                _circleGrid.Height = _radiusSizeSmall * 2;
                 _radius = _radiusSizeSmall - _thicknessSizeSmall / 2;
                 _thickness = _thicknessSizeSmall;
                 break;
