@@ -1,5 +1,4 @@
 using McfSdkLib.Models;
-using Quavilor.SecondScreen.MCF.Message;
 
 namespace Quavilor.SecondScreen.MCF
 {

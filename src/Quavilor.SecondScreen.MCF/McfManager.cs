@@ -11,9 +11,7 @@ using Windows.ApplicationModel;
 using Windows.System.Threading;
 using Log = Quavilor.SecondScreen.Diagnostics.Log;
 using McfSdkLib.Models;
-using Quavilor.SecondScreen.Diagnostics;
 using McfSdkLib.Interface;
-using McfSdkLib.Models.DataTransfer;
 
 namespace Quavilor.SecondScreen.MCF
 {
@@ -26,12 +24,12 @@ namespace Quavilor.SecondScreen.MCF
         /// exactly once per process.
         /// </summary>
         public static McfManager Current => current.Value;
-        public int AppId { get; private set; } = 34;
+        public int AppId { get; private set; } = McfConst.SecondScreenMcfAppId;
 
         private McfSdk sdk = null;
-        private McfSdkLib.Interface.IDiscoveryManager discoveryManager;
-        private McfSdkLib.Interface.ISimpleMessageManager simpleMessageManager;
-        private McfSdkLib.Interface.ISessionManager sessionManager;
+        private IDiscoveryManager discoveryManager;
+        private ISimpleMessageManager simpleMessageManager;
+        private ISessionManager sessionManager;
 
         public string Version { get; private set; }
         public bool IsInitialized { get; private set; } = false;
@@ -152,7 +150,7 @@ namespace Quavilor.SecondScreen.MCF
 
 
 
-            McfSdkLib.Models.ApplicationInfo appInfo = new McfSdkLib.Models.ApplicationInfo("Second Screen",
+            McfSdkLib.Models.ApplicationInfo appInfo = new McfSdkLib.Models.ApplicationInfo(McfConst.SecondScreenAppName,
                 applicationVersion, "ExampleVendor.SecondScreen_placeholder");
 
             try
@@ -365,7 +363,7 @@ namespace Quavilor.SecondScreen.MCF
             if (!IsInitialized && isRetryRequired)
             {
                 IsAdvertising = false;
-                StartAdevertisementRetryTimer();
+                StartAdvertisementRetryTimer();
                 return;
             }
 
@@ -381,7 +379,7 @@ namespace Quavilor.SecondScreen.MCF
             {
                 IsAdvertising = false;
                 Deinitialize();
-                StartAdevertisementRetryTimer();
+                StartAdvertisementRetryTimer();
             }
         }
 
@@ -389,7 +387,7 @@ namespace Quavilor.SecondScreen.MCF
         {
             Log.Write("(+) IsInitialized = " + IsInitialized.ToString());
             IsAdvertising = false;
-            StopAdevertisementRetryTimer();
+            StopAdvertisementRetryTimer();
             StopAdvertisementTimer();
             discoveryManager.AdvertisementStatusChanged -= DiscoveryManager_AdvertisementStatusChanged;
 
@@ -463,11 +461,11 @@ namespace Quavilor.SecondScreen.MCF
             discoveryRetryTimer = null;
         }
 
-        private void StartAdevertisementRetryTimer()
+        private void StartAdvertisementRetryTimer()
         {
             Log.Write("(+)");
 
-            StopAdevertisementRetryTimer();
+            StopAdvertisementRetryTimer();
             // The retry calls StopAdvertisement first so the IsAdvertising guard does not
             // short-circuit the new start.
             advertisementRetryTimer = ThreadPoolTimer.CreateTimer(async (c) =>
@@ -477,7 +475,7 @@ namespace Quavilor.SecondScreen.MCF
             }, TimeSpan.FromSeconds(5));
         }
 
-        private void StopAdevertisementRetryTimer()
+        private void StopAdvertisementRetryTimer()
         {
             if (advertisementRetryTimer == null) return;
             advertisementRetryTimer.Cancel();
@@ -568,7 +566,7 @@ namespace Quavilor.SecondScreen.MCF
         {
             Log.Write("(+)");
 
-            var task = Task.Run(() =>
+            Task.Run(() =>
             {
                 lock (this)
                 {
@@ -708,7 +706,7 @@ namespace Quavilor.SecondScreen.MCF
             Log.Write(Encoding.UTF8.GetString(message));
 
             McfMessage mcfMessage = new McfMessage(message);
-            if (mcfMessage.Type == (int)MessageType.CHECK_PACKAGE_PORCELAIN)
+            if (mcfMessage.Type == (int)MessageType.CHECK_PACKAGE_RESPONSE)
             {
                 // The sender is looked up among cached devices. The device argument is null if
                 // that address was never discovered.

@@ -2,7 +2,7 @@ namespace Quavilor.SecondScreen.MCF
 {
     #region MessageSentEventArgs
     /// <summary>
-    /// Provides data for the <see cref="McfDevice.MessageSent"/>
+    /// Provides data for the <see cref="McfManager.MessageSent"/>
     /// </summary>
     public sealed class MessageSentEventArgs
     {

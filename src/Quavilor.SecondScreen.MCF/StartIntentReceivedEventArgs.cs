@@ -3,7 +3,7 @@ using Quavilor.SecondScreen.MCF.Message;
 namespace Quavilor.SecondScreen.MCF
 {
     /// <summary>
-    /// Provides data for the <see cref="McfDevice.StartIntentReceived"/>
+    /// Provides data for the <see cref="McfManager.StartIntentReceived"/>
     /// </summary>
     public sealed class StartIntentReceivedEventArgs
     {

@@ -1,7 +1,5 @@
 using Quavilor.SecondScreen.Data;
-using System;
 using System.Runtime.Serialization;
-using System.Runtime.Serialization.Json;
 
 namespace Quavilor.SecondScreen.MCF.Message
 {

@@ -16,6 +16,6 @@ namespace Quavilor.SecondScreen.MCF.Message
         /// <summary>
         /// The answer to a request to check that an app is installed.
         /// </summary>
-        CHECK_PACKAGE_PORCELAIN = McfConst.CheckPackageResponseType,
+        CHECK_PACKAGE_RESPONSE = McfConst.CheckPackageResponseType,
     }
 }
