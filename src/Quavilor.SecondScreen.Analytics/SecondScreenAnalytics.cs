@@ -1,5 +1,4 @@
 using Quavilor.SecondScreen.Analytics.Events;
-using Quavilor.SecondScreen.Diagnostics;
 using QuavilorAnalyticsCommon.Domain.Base;
 using QuavilorAnalyticsCommon.Domain.Entities;
 using QuavilorAnalyticsSDK;
